@@ -1,0 +1,6 @@
+namespace PDNAnalyzer.Data {
+  class FindConnectedComponent {
+    public FindConnectedComponent(NetGraph graph) {
+    }
+  }
+}

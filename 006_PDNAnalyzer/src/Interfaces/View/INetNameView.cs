@@ -1,0 +1,21 @@
+using System;
+using PDNAnalyzer.Common;
+
+namespace PDNAnalyzer.Interfaces.View
+{
+    /// <summary>
+    /// View for one net name, with explanation text and an optional delete action.
+    /// </summary>
+    public interface INetNameView
+    {
+        ControlStatus CurrentStatus { get; set; }
+
+        string NetName { get; set; }
+
+        string ExplainText { get; set; }
+
+        bool EnableDelete { get; set; }
+
+        event EventHandler OnDelete;
+    }
+}
