@@ -1098,7 +1098,7 @@ namespace PDNAnalyzer.AD
             // Without a current view the command is not sent and no error is raised.
             if (view != null)
             {
-                Utils.MessageRouterSendCommandToModule(command, args, view);
+                DXP.Utils.MessageRouterSendCommandToModule(command, args, view);
             }
         }
 

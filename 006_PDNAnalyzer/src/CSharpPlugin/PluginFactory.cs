@@ -66,7 +66,7 @@ namespace CSharpPlugin
             bool result = false;
             try
             {
-                var clientOptions = Utils.ServerOptionsReader("Client");
+                var clientOptions = DXP.Utils.ServerOptionsReader("Client");
                 if(clientOptions != null)
                 {
                     string[] allowedConnections = clientOptions.ReadString("Client Preferences",
@@ -309,7 +309,7 @@ namespace CSharpPlugin
             {
                 // Errors while handling a notification are shown to the user, not passed back to
                 // the host.
-                Utils.ShowError(ex.Message);
+                DXP.Utils.ShowError(ex.Message);
             }
         }
 

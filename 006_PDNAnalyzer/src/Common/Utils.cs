@@ -1,7 +1,5 @@
-using Melnotro.ProAPI.SLIM;
 using EDP;
 using PCB;
-using SCH;
 using System;
 using System.Collections.Generic;
 using System.Linq;

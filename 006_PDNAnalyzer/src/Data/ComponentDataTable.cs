@@ -1,4 +1,4 @@
-using CSharpPlugin.PDNAnalyzerServerModule;
+using static CSharpPlugin.PDNAnalyzerServerModule;
 using PDNAnalyzer.Source_Code;
 using System.Collections.Generic;
 using System.Data;

@@ -6,15 +6,11 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
-using Melnotro.PO;
 using PDNAnalyzer.AD;
 
 using PDNAnalyzer.Data;
 using PDNAnalyzer.Common;
 
-using DXP = Melnotro;
-using PCB = Melnotro.PCB;
-using PDNAnalyzer.Builders;
 
 namespace PDNAnalyzer.Source_Code
 {

@@ -278,7 +278,7 @@ namespace PDNAnalyzer.Source_Code
             RaisePropertyChanged("BatchItemModels");
         }
 
-        private void Simulator_SimulationProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void Simulator_SimulationProgressChanged(object sender, SimulationProgressChangedEventArgs e)
         {
             var simulator = sender as SimulatorManager;
             // The item is found by its simulator reference. Events from a simulator that

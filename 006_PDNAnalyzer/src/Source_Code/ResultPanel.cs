@@ -154,7 +154,7 @@ namespace PDNAnalyzer.Source_Code
                     
 					if (this.manualRadioButton.Checked && !IsManualMinMaxValid())
 					{
-						Utils.ShowError("The scale min and max values are invalid", "");
+						DXP.Utils.ShowError("The scale min and max values are invalid", "");
 						return;
 					}
 
@@ -192,7 +192,7 @@ namespace PDNAnalyzer.Source_Code
 			// decimal point. On failure the error is shown and 0 is returned.
 			if (!double.TryParse(textBox.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out value))
 			{
-				Utils.ShowError("Not a valid value", "");
+				DXP.Utils.ShowError("Not a valid value", "");
 			}
 			return value;
 		}

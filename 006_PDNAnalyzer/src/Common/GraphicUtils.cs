@@ -1,0 +1,4 @@
+namespace PDNAnalyzer.Common
+{
+    class GraphicUtils { }
+}

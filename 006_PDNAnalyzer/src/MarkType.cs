@@ -1,0 +1,4 @@
+namespace PDNAnalyzer
+{
+    enum MarkType { eNormal, eCorrect, eError, eSetup }
+}

@@ -1,0 +1,4 @@
+namespace PDNAnalyzer.ResourceTrans
+{
+    public class CopperMaterial { }
+}

@@ -1,0 +1,4 @@
+namespace UITest
+{
+    public class RealNumberTextBox : System.Windows.Forms.TextBox { }
+}

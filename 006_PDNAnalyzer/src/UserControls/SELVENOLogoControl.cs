@@ -1,0 +1,4 @@
+namespace PDNAnalyzer.UserControls
+{
+    public class SELVENOLogoControl : System.Windows.Forms.UserControl { }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using DXP;
+using PDNAnalyzer.Source_Code;
+
+namespace PDNAnalyzer.WPF
+{
+    /// <summary>
+    /// The main panel: the connection graphic of the current board's simulator under a line that
+    /// names the board.
+    /// </summary>
+    public class MainUiShell : ServerPanelForm, IMainUI
+    {
+        private readonly Label boardLabel = new Label();
+        private readonly ConnectionGraphicControl connectionGraphic = new ConnectionGraphicControl();
+
+        public MainUiShell()
+        {
+            boardLabel.Dock = DockStyle.Top;
+            boardLabel.Text = "No PCB document";
+            connectionGraphic.Dock = DockStyle.Fill;
+            ClientSize = new Size(connectionGraphic.Width, connectionGraphic.Height + boardLabel.Height);
+            Controls.Add(connectionGraphic);
+            Controls.Add(boardLabel);
+        }
+
+        public ServerPanelForm GetForm()
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// A PCB document that gets the focus becomes the shown board; when a PCB document closes,
+        /// the panel stays enabled only while the project still has a PCB document.
+        /// </summary>
+        public void ReceiveNotification(INotification argNotification)
+        {
+            if (argNotification == null || argNotification.GetNotificationType() != "melnotro.dxp.document")
+            {
+                return;
+            }
+
+            IDataForDocumentNotification data = argNotification.GetNotificationData() as IDataForDocumentNotification;
+            IServerDocument serverDoc = data == null ? null : IDataForDocumentNotificationHelper.GetServerDocument(data);
+            if (serverDoc == null || !string.Equals(serverDoc.GetKind(), "PCB", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+
+            if (argNotification.GetNotificationCode() == 3)
+            {
+                Commands.MainPanelView.SetState_FromServerDocument(serverDoc, null);
+            }
+            else if (argNotification.GetNotificationCode() == 19)
+            {
+                Enabled = Commands.MainPanelView.GetPcbDocumentFromCurrentProject() != null;
+            }
+        }
+
+        public void SetState_FromServerDocument(IServerDocument pcbDoc, SimulatorManager simulator)
+        {
+            boardLabel.Text = "Board: " + Path.GetFileName(pcbDoc.GetFileName());
+            connectionGraphic.Init(simulator);
+            Enabled = true;
+            connectionGraphic.Invalidate();
+        }
+
+        public void UpdateLayout()
+        {
+            PerformLayout();
+            connectionGraphic.Invalidate();
+        }
+
+        public void SetFocus()
+        {
+            Activate();
+        }
+    }
+}
