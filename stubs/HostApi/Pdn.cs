@@ -1,6 +1,7 @@
 // Stand-in for the host's workspace calls the PDN Analyzer makes beyond the core: the message
 // panel prints its messages, a project lists its open documents, documents outside any project
-// belong to the free-documents project; schematic component types are declared as called.
+// belong to the free-documents project; schematic component types are declared as called; a board
+// location is picked from the points queued for it.
 using System;
 using System.Linq;
 
@@ -76,5 +77,33 @@ namespace EDP
         public int DM_LogicalDocumentCount() { return ServerDocuments.Count; }
 
         public IDocument DM_LogicalDocuments(int index) { return new Document(ServerDocuments[index], this); }
+    }
+}
+
+namespace PCB
+{
+    public partial interface IPCB_Board
+    {
+        bool ChooseLocation(ref int x, ref int y, string prompt);
+    }
+
+    public partial class PcbBoard
+    {
+        /// <summary>The points a user picks on the board, in order; when none is left the pick ends, as with Esc.</summary>
+        public System.Collections.Generic.Queue<System.Drawing.Point> ChosenLocations { get; } = new System.Collections.Generic.Queue<System.Drawing.Point>();
+
+        public bool ChooseLocation(ref int x, ref int y, string prompt)
+        {
+            Console.WriteLine("[choose location] " + prompt);
+            if (ChosenLocations.Count == 0)
+            {
+                return false;
+            }
+
+            var point = ChosenLocations.Dequeue();
+            x = point.X;
+            y = point.Y;
+            return true;
+        }
     }
 }
