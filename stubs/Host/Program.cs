@@ -13,7 +13,7 @@ namespace Host
         public static int Main(string[] args)
         {
             var testMode = args.Contains("--test-mode");
-            args = args.Where(a => a != "--test-mode").ToArray();
+            args = Session.TakeOptions(args.Where(a => a != "--test-mode").ToArray());
             if (args.Length < 3)
             {
                 Console.Error.WriteLine("usage: Host.exe [--test-mode] <plug-in assembly> <board.json> <command> [parameters]");
@@ -27,6 +27,7 @@ namespace Host
             Console.WriteLine("loaded " + module.GetType().FullName);
 
             string command = args[2], parameters = args.Length > 3 ? args[3] : "";
+            if (!Session.BeforeCommand(client, command, parameters)) return 1;
             if (!client.RunCommand(command, parameters))
             {
                 Console.Error.WriteLine("no module registered the command " + command);
@@ -34,6 +35,7 @@ namespace Host
             }
 
             Console.WriteLine("ran " + command);
+            Session.Finish(client, testMode);
             return 0;
         }
 

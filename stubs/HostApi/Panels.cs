@@ -48,6 +48,14 @@ namespace DXP
         protected virtual void ShowImpl()
         {
             Frm.Text = Caption;
+            if (!Frm.Visible)
+            {
+                // Panels are stacked one under another, as docked panels would not overlap.
+                Frm.StartPosition = FormStartPosition.Manual;
+                Frm.Location = new System.Drawing.Point(0, Application.OpenForms.Cast<Form>().Where(f => f.Visible)
+                    .Select(f => f.Bottom).DefaultIfEmpty(0).Max());
+            }
+
             Frm.Show();
             Frm.BringToFront();
         }
