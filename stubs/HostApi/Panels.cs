@@ -151,14 +151,14 @@ namespace DXP
 
         public string SpecialFolder_MelnotroApplicationData() { return DataFolder; }
 
-        /// <summary>Quits: every module is told (and may save its options), then the panels close.</summary>
+        /// <summary>Quits: every module is told (and may save its options), then the panels are hidden.</summary>
         public void Quit()
         {
             Quitting = true;
             SendNotification(new SystemNotification(0));
-            foreach (var view in ServerViews.OfType<ServerPanelView>())
+            foreach (var view in ServerViews.OfType<ServerPanelView>().Where(v => !v.Frm.IsDisposed))
             {
-                view.Frm.Close();
+                view.Frm.Hide();
             }
         }
     }

@@ -14,7 +14,8 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public static CstPIDCServerPanelView MainPanelView { get; set; }
 
-        private static ResultPanelView resultPanelView;
+        private const string ResultPanelName = "PDNResultPanel";
+        private const string ResultPanelCaption = "PDN Analyzer Result";
 
         /// <summary>
         /// The current document when it is a PCB; otherwise null.
@@ -67,9 +68,10 @@ namespace PDNAnalyzer.Source_Code
             MainPanelView.SetState_FromServerDocument(serverDocument, null);
             MainPanelView.Show();
 
+            ResultPanelView resultPanelView = GlobalVars.Client.GetServerViewFromName(ResultPanelName) as ResultPanelView;
             if (resultPanelView == null)
             {
-                resultPanelView = new ResultPanelView(new ResultPanel(), "PDNResultPanel", "PDN Analyzer Result");
+                resultPanelView = new ResultPanelView(new ResultPanel(), ResultPanelName, ResultPanelCaption);
                 GlobalVars.Client.AddServerView(resultPanelView);
             }
 
