@@ -78,7 +78,7 @@ namespace PCB
     public static partial class PCBConstant
     {
         public static TV6_LayerSet V6AllLayersSet { get; } =
-            new TV6_LayerSet(Enumerable.Range(0, 101).Select(i => (TV6_Layer)i));
+            new TV6_LayerSet(Enumerable.Range(0, (int)TV6_Layer.eMultiLayer + 1).Select(i => (TV6_Layer)i));
     }
 
     /// <summary>
