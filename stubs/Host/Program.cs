@@ -14,6 +14,7 @@ namespace Host
         {
             var testMode = args.Contains("--test-mode");
             args = args.Where(a => a != "--test-mode").ToArray();
+            if (HostActions.TryRun(args, testMode, out var exitCode)) return exitCode;
             if (args.Length < 3)
             {
                 Console.Error.WriteLine("usage: Host.exe [--test-mode] <plug-in assembly> <board.json> <command> [parameters]");
