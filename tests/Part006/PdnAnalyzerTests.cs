@@ -38,7 +38,7 @@ namespace Tests.Part006
             client = new Client { TestMode = true, DataFolder = dataFolder };
             GlobalVars.Client = client;
             client.OpenBoard(board ?? Board);
-            return (ServerModule)Host.Program.LoadPlugin(client, typeof(PluginFactory).Assembly.Location);
+            return (ServerModule)Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
         }
 
         private static ServerOptions Options =>
