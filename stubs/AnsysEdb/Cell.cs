@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Ansys.Ansoft.Edb.Geometry;
 using Ansys.Ansoft.Edb.Utility;
 
 namespace Ansys.Ansoft.Edb.Cell
@@ -152,11 +153,15 @@ namespace Ansys.Ansoft.Edb.Cell
 
 namespace Ansys.Ansoft.Edb.Cell.Hierarchy
 {
+
     public class ComponentGroup : ObjBase
     {
         private readonly string name, definitionName;
         private readonly List<Primitive.PadstackInstance> members = new List<Primitive.PadstackInstance>();
         private Layer placementLayer;
+        private PointData location;
+        private Value rotation;
+        private string value = "";
 
         private ComponentGroup(string name, string definitionName)
         {
@@ -175,10 +180,18 @@ namespace Ansys.Ansoft.Edb.Cell.Hierarchy
 
         public void SetPlacementLayer(Layer layer) { placementLayer = layer; }
 
+        public void SetLocation(PointData location, Value rotation)
+        {
+            this.location = location;
+            this.rotation = rotation;
+        }
+
+        public void SetValue(string value) { this.value = value; }
+
         public override string ToString()
         {
             return "component " + Quote(name) + " definition=" + Quote(definitionName) + " placement=" +
-                   Quote(placementLayer?.GetName() ?? "") + " pins=" + string.Join(",", members.Select(m => Quote(m.GetName())));
+                   Quote(placementLayer?.GetName() ?? "") + " at " + location + " rotation=" + rotation + " value=" + Quote(value) + " pins=" + string.Join(",", members.Select(m => Quote(m.GetName())));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Melnotro.Ansys.Exporter
         /// <summary>
         /// Converts degrees to radians; for example 90 gives pi/2.
         /// </summary>
-        public static double ToRad(double angleDeg)
+        public static double ToRad(this double angleDeg)
         {
             return angleDeg / 180.0 * Math.PI;
         }

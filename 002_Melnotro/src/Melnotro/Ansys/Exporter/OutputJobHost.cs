@@ -44,7 +44,7 @@ namespace Melnotro.Ansys.Exporter
         {
             IPCB_ServerInterface pcbServer = PCB.GlobalVars.PCBServer;
             // Uses the current client view, which may not show the board passed to Initialize.
-            IServerDocumentView documentView = GlobalVars.Client.GetCurrentView();
+            IServerDocumentView documentView = DXP.GlobalVars.Client.GetCurrentView();
             OutputJobFactory.Module.RunExportPCBToAnsysEDB(documentView, pcbServer, board,  GetOutputFileName(0));
         }
     }
