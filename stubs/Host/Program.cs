@@ -34,17 +34,9 @@ namespace Host
             Console.WriteLine("loaded " + module.GetType().FullName);
 
             string command = args[2], parameters = args.Length > 3 ? args[3] : "";
-            try
+            if (!client.RunCommand(command, parameters))
             {
-                if (!client.RunCommand(command, parameters))
-                {
-                    Console.Error.WriteLine("no module registered the command " + command);
-                    return 1;
-                }
-            }
-            catch (Exception ex)
-            {
-                Console.Error.WriteLine(command + " failed: " + ex.Message);
+                Console.Error.WriteLine("no module registered the command " + command);
                 return 1;
             }
 
