@@ -43,6 +43,8 @@ namespace Melnotro.Ansys.Exporter
             {
                 layout = Cell.Create(database, CellType.CircuitCell, System.IO.Path.GetFileNameWithoutExtension(board.GetState_FileName())).GetLayout();
                 AddLayers();
+                ProgressReportingService.ProgressStep();
+
                 foreach (IPCB_Net pcbNet in board.GetBoardObjects(LayerSet.AllLayers(), TObjectId.eNetObject))
                 {
                     GetNet(pcbNet.GetState_Name());
@@ -70,10 +72,11 @@ namespace Melnotro.Ansys.Exporter
                 }
                 ProgressReportingService.ProgressStep();
 
-                AddComponents(serverInterface);
+                var contourMaker = serverInterface.PCBContourMaker();
+                AddComponents(contourMaker, serverInterface.PCBContourUtilities());
                 foreach (IPCB_Pad pcbPad in board.GetBoardObjects(LayerSet.AllLayers(), TObjectId.ePadObject))
                 {
-                    AddPad(pcbPad, serverInterface.PCBContourMaker(), pcbPad.GetState_Net()?.GetState_Name());
+                    AddPad(pcbPad, contourMaker, pcbPad.GetState_Net()?.GetState_Name());
                 }
                 ProgressReportingService.ProgressStep();
 
@@ -131,7 +134,6 @@ namespace Melnotro.Ansys.Exporter
             }
 
             layout.SetLayerCollection(layerCollection);
-            ProgressReportingService.ProgressStep();
         }
 
         private static double GetThickness(IPCB_LayerObject pcbLayer)
@@ -260,14 +262,13 @@ namespace Melnotro.Ansys.Exporter
         /// Each component with its place, value and pads; a pad without a net that touches a pad
         /// of the same component takes that pad's net.
         /// </summary>
-        private void AddComponents(IPCB_ServerInterface serverInterface)
+        private void AddComponents(IPCB_ContourMaker contourMaker, IPCB_ContourUtilities contourUtilities)
         {
-            var contourMaker = serverInterface.PCBContourMaker();
             foreach (IPCB_Component pcbComponent in board.GetBoardObjects(LayerSet.AllLayers(), TObjectId.eComponentObject))
             {
                 var pcbPads = pcbComponent.GetGroupObjects(TObjectId.ePadObject).Cast<IPCB_Pad>().ToList();
                 var padNets = pcbPads.ToDictionary(p => p, p => p.GetState_Net()?.GetState_Name());
-                foreach (var couple in PcbHelper.GetPhysicallyConnectedPads(pcbPads, contourMaker, serverInterface.PCBContourUtilities()))
+                foreach (var couple in PcbHelper.GetPhysicallyConnectedPads(pcbPads, contourMaker, contourUtilities))
                 {
                     padNets[couple.Item1] = padNets[couple.Item1] ?? padNets[couple.Item2];
                     padNets[couple.Item2] = padNets[couple.Item2] ?? padNets[couple.Item1];
