@@ -54,7 +54,8 @@ namespace Host
 
         /// <summary>
         /// One output job on the current board: the plug-in's settings go through their parameter
-        /// string as the job file keeps them, then its host names and generates the output files.
+        /// string as the job file keeps them, then its host names the output files, whose folders
+        /// the host makes, and generates them.
         /// </summary>
         public static int RunOutputJob(DXP.IClient client, string assemblyPath, string folder)
         {
@@ -72,7 +73,9 @@ namespace Host
             Call(host, "Initialize", board, folder, board.GetState_FileName());
             for (int i = 0; i < (int)Call(host, "GetOutputFilesCount"); i++)
             {
-                Console.WriteLine("output file: " + Call(host, "GetOutputFileName", i));
+                var fileName = (string)Call(host, "GetOutputFileName", i);
+                Console.WriteLine("output file: " + fileName);
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
             }
             try
             {
