@@ -95,7 +95,9 @@ namespace PDNAnalyzer.CommonControl
             this.ForeColor = System.Drawing.SystemColors.GrayText;
             this.Text = DefaultText;
             this.TextChanged += FilterTextBox_TextChanged;
-            this.Enter += FilterTextBox_Enter;
+            // GotFocus, not Enter: Mono raises Enter before the box holds the focus, and
+            // UpdateStatus would put the placeholder straight back.
+            this.GotFocus += FilterTextBox_Enter;
             this.Leave += FilterTextBox_Leave;
             this.ResumeLayout(false);
         }

@@ -117,8 +117,9 @@ namespace PDNAnalyzer.Menu {
     }
 
     /// <summary>
-    /// Overwrites the file with one CRLF-terminated, tab-separated line per source, with numbers in
-    /// current-culture format. Nothing is written while source is null.
+    /// Overwrites the file with one CRLF-terminated, tab-separated line per source, in the fields
+    /// LoadSourceData reads (field 2 left empty), with numbers in current-culture format. Nothing is
+    /// written while source is null.
     /// </summary>
     private void SaveSourceData() {
       if ( this.source != null ) {
@@ -127,7 +128,7 @@ namespace PDNAnalyzer.Menu {
         const string enter = "\r\n";
         foreach ( var src in source ) {
           sb.Append( src.Source ).Append('\t')
-            .Append( src.MinDCVoltage ).Append( '\t' )
+            .Append( src.MinDCVoltage ).Append( '\t' ).Append( '\t' )
             .Append( src.MinDCSourceImpedance ).Append( '\t' ).Append( src.Net ).Append( '\t' )
             .Append( src.Processed ).Append( '\t' )
             .Append( src.Connections ).Append( '\t' ).Append( src.Manufacturer ).Append( '\t' )

@@ -1,5 +1,4 @@
-// Declared for the build only: issue 7 (dialogs) gives these their data and messages.
-using System;
+using System.IO;
 
 namespace PDNAnalyzer.ResourceTrans
 {
@@ -11,36 +10,38 @@ namespace PDNAnalyzer.ResourceTrans
         public double Coefficient { get; set; }
     }
 
+    /// <summary>
+    /// The data files shipped inside the plug-in.
+    /// </summary>
     static class Res
     {
-        public static byte[] CopperMaterials { get { throw new NotImplementedException(); } }
+        /// <summary>
+        /// CopperMaterials.txt: one line per material, tab-separated name, conductivity (S/m), base
+        /// temperature (°C) and temperature coefficient (1/°C).
+        /// </summary>
+        public static byte[] CopperMaterials
+        {
+            get
+            {
+                using (Stream stream = typeof(Res).Assembly.GetManifestResourceStream("PDNAnalyzer.ResourceTrans.CopperMaterials.txt"))
+                using (MemoryStream bytes = new MemoryStream())
+                {
+                    stream.CopyTo(bytes);
+                    return bytes.ToArray();
+                }
+            }
+        }
     }
 
+    /// <summary>
+    /// The messages the dialogs show.
+    /// </summary>
     static class Msg
     {
-        public static string BaseT_Error { get { throw new NotImplementedException(); } }
-        public static string WorkT_Error { get { throw new NotImplementedException(); } }
-        public static string Copper_Error { get { throw new NotImplementedException(); } }
-        public static string Coefficient_Error { get { throw new NotImplementedException(); } }
-        public static string Suggestion { get { throw new NotImplementedException(); } }
-    }
-
-    class Settings
-    {
-        public static Settings Default { get { throw new NotImplementedException(); } }
-        public bool GuessValueEffectAll { get; set; }
-        public void GetDefaultLoadSettings(ref double v, ref double i, ref double r) { throw new NotImplementedException(); }
-        public void GetDefaultSourceSettings(ref double v, ref double i, ref double r) { throw new NotImplementedException(); }
-        public void SetDefaultLoadSettings(double v, double i, double r) { throw new NotImplementedException(); }
-        public void SetDefaultSourceSettings(double v, double i, double r) { throw new NotImplementedException(); }
-    }
-}
-
-namespace PDNAnalyzer
-{
-    static class Constants
-    {
-        public const double StandardTemperature = 20;
-        public static string PdnPath { get { throw new NotImplementedException(); } }
+        public const string BaseT_Error = "The base temperature is not a valid number.";
+        public const string WorkT_Error = "The working temperature is not a valid number.";
+        public const string Copper_Error = "The conductivity is not a valid number.";
+        public const string Coefficient_Error = "The temperature coefficient is not a valid number.";
+        public const string Suggestion = "Suggestion";
     }
 }
