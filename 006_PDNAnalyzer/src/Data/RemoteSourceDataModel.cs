@@ -1,4 +1,3 @@
-// Declared for the build: issue 7 (remote source dialog) owns it.
 namespace PDNAnalyzer.Data
 {
     /// <summary>
