@@ -15,6 +15,7 @@ namespace Host
         {
             var testMode = args.Contains("--test-mode");
             args = Session.TakeOptions(args.Where(a => a != "--test-mode").ToArray());
+            if (PanelActions.TryRun(args, testMode, out var panelExit)) return panelExit;
             if (HostActions.TryRun(args, testMode, out var exitCode)) return exitCode;
             if (args.Length < 3)
             {

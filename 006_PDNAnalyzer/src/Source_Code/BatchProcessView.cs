@@ -65,6 +65,7 @@ namespace PDNAnalyzer.Source_Code
 
         void BatchProcessView_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
+            Progress = e.ProgressPercentage;
             this.RaisePropertyChanged("Progress");            
         }
 
@@ -81,6 +82,11 @@ namespace PDNAnalyzer.Source_Code
             // view's same-named properties refresh.
             this.RaisePropertyChanged(e.PropertyName);
         }
+
+        /// <summary>
+        /// The percentage the running batch last reported.
+        /// </summary>
+        public int Progress { get; private set; }
 
         public string ResultOutputFolder
         {
@@ -189,10 +195,10 @@ namespace PDNAnalyzer.Source_Code
 
                 serverDoc = adManager.GetDocumentByPath(docPath);
 
-                Commands.ShowMainAndResultPanel(serverDoc);
-                // The main panel is bound to this simulator before the mesh and CSV are loaded
-                // into it.
+                // The main panel is bound to this simulator before the panels are shown, so the
+                // result panel gets it too, and before the mesh and CSV are loaded into it.
                 Commands.MainPanelView.SetState_FromServerDocument(serverDoc, item.Simulator);
+                Commands.ShowMainAndResultPanel(serverDoc);
                 
                 item.Simulator.LoadMeshFromFile(item.MeshFile, true);
                 item.Simulator.LoadCSVFile(item.CsvFile);
