@@ -13,6 +13,7 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            args = PanelPresses.TakeOptions(args);
             var testMode = args.Contains("--test-mode");
             args = Session.TakeOptions(args.Where(a => a != "--test-mode").ToArray());
             if (HostActions.TryRun(args, testMode, out var exitCode)) return exitCode;

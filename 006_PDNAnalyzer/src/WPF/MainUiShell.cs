@@ -9,21 +9,24 @@ namespace PDNAnalyzer.WPF
 {
     /// <summary>
     /// The main panel: the connection graphic of the current board's simulator under a line that
-    /// names the board.
+    /// names the board and the simulation row (set-up, run, progress).
     /// </summary>
     public class MainUiShell : ServerPanelForm, IMainUI
     {
         private readonly Label boardLabel = new Label();
         private readonly ConnectionGraphicControl connectionGraphic = new ConnectionGraphicControl();
+        private readonly SimulationBar simulationBar = new SimulationBar { Dock = DockStyle.Top };
 
         public MainUiShell()
         {
             boardLabel.Dock = DockStyle.Top;
             boardLabel.Text = "No PCB document";
             connectionGraphic.Dock = DockStyle.Fill;
-            ClientSize = new Size(connectionGraphic.Width, connectionGraphic.Height + boardLabel.Height);
+            ClientSize = new Size(connectionGraphic.Width, connectionGraphic.Height + boardLabel.Height + simulationBar.Height);
             Controls.Add(connectionGraphic);
+            Controls.Add(simulationBar);
             Controls.Add(boardLabel);
+            simulationBar.RunEnded += (s, e) => { connectionGraphic.DrawResult = true; connectionGraphic.Invalidate(); };
         }
 
         public ServerPanelForm GetForm()
@@ -63,6 +66,7 @@ namespace PDNAnalyzer.WPF
         {
             boardLabel.Text = "Board: " + Path.GetFileName(pcbDoc.GetFileName());
             connectionGraphic.Init(simulator);
+            simulationBar.SetSimulator(simulator);
             Enabled = true;
             connectionGraphic.Invalidate();
         }
