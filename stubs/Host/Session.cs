@@ -1,6 +1,7 @@
 // Stand-in for the rest of a host session around the one command: documents opened besides the
 // board (--open=KIND:path, each becomes the current one), the command's state asked before it
-// runs (a disabled command does not run), document notifications sent after it
+// runs (a disabled command does not run), the board points a user will pick (--choose=X,Y in mils,
+// in order), document notifications sent after it
 // (--notify=CODE[:path], about that document or the current one), the panels it showed kept on
 // screen until closed (in test mode only long enough to paint), then the client quits.
 using System;
@@ -15,13 +16,15 @@ namespace Host
     {
         private static readonly List<string> opens = new List<string>();
         private static readonly List<string> notifies = new List<string>();
+        private static readonly List<string> chooses = new List<string>();
 
         /// <summary>Takes this session's options out of the arguments and returns the rest.</summary>
         public static string[] TakeOptions(string[] args)
         {
             opens.AddRange(args.Where(a => a.StartsWith("--open=")).Select(a => a.Substring(7)));
             notifies.AddRange(args.Where(a => a.StartsWith("--notify=")).Select(a => a.Substring(9)));
-            return args.Where(a => !a.StartsWith("--open=") && !a.StartsWith("--notify=")).ToArray();
+            chooses.AddRange(args.Where(a => a.StartsWith("--choose=")).Select(a => a.Substring(9)));
+            return args.Where(a => !a.StartsWith("--open=") && !a.StartsWith("--notify=") && !a.StartsWith("--choose=")).ToArray();
         }
 
         /// <summary>Opens the extra documents, then asks the command's state; true when it is enabled.</summary>
@@ -31,6 +34,12 @@ namespace Host
             {
                 var pair = open.Split(new[] { ':' }, 2);
                 client.OpenDocument(pair[0], pair[1]);
+            }
+
+            var board = PCB.GlobalVars.PCBServer.GetCurrentPCBBoard() as PCB.PcbBoard;
+            foreach (var point in chooses.Select(c => c.Split(',').Select(v => PCB.PcbBoard.ToUnits(double.Parse(v, System.Globalization.CultureInfo.InvariantCulture))).ToArray()))
+            {
+                board?.ChosenLocations.Enqueue(new System.Drawing.Point(point[0], point[1]));
             }
 
             var module = client.FindModuleForCommand(command);

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using CSharpPlugin;
+using DXP;
+using Newtonsoft.Json.Linq;
+using PDNAnalyzer.Source_Code;
+using Xunit;
+
+namespace Tests.Part006
+{
+    /// <summary>
+    /// The result side of part 006 as the host runs it: the plug-in loaded on a board with a source
+    /// (U1), a resistor (R1) and a load (U2), the result panel shown by RunPIDC, and the solver's
+    /// result files (Results/: mesh.json, result.csv) read into the board's simulator.
+    /// </summary>
+    public class ResultPanelTests : IDisposable
+    {
+        private static readonly string Data = Path.Combine(AppContext.BaseDirectory, "../../../Part006/Results");
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "pdn-results-" + Guid.NewGuid().ToString("N"));
+        private Client client;
+
+        public ResultPanelTests()
+        {
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(Data))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            }
+        }
+
+        public void Dispose()
+        {
+            client?.Quit();
+            Directory.Delete(folder, true);
+        }
+
+        private string File_(string name) { return Path.Combine(folder, name); }
+
+        private SimulatorManager Start()
+        {
+            client = new Client { TestMode = true, DataFolder = Path.Combine(folder, "host") };
+            GlobalVars.Client = client;
+            client.OpenBoard(File_("board.json"));
+            Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
+            client.RunCommand("RunPIDC", "");
+            var simulator = Commands.MainPanelView.CurrentSimulator;
+            simulator.GetType().GetProperty("CorrectTextMap", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(simulator, new Dictionary<string, string> { { "V OUT", "V_OUTn2" } });
+            return simulator;
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        private static PCB.PcbBoard Board(SimulatorManager simulator) { return (PCB.PcbBoard)simulator.Board; }
+
+        private static List<JObject> Meshes(SimulatorManager simulator)
+        {
+            return Board(simulator).Meshes.Select(JObject.Parse).ToList();
+        }
+
+        private static string Capture(TextWriter original, Action<TextWriter> set, Action action)
+        {
+            var writer = new StringWriter();
+            set(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                set(original);
+            }
+
+            return writer.ToString();
+        }
+
+        [Fact]
+        public void ResultPanelShowsFiltersScalesProbesAndMovesTheView()
+        {
+            var simulator = Start();
+            var panel = (ResultPanel)((ServerPanelView)client.GetServerViewFromName("PDNResultPanel")).Frm;
+            var nets = Field<ListView>(panel, "netListView");
+            var layers = Field<ListView>(panel, "layerListView");
+            var min = Field<UITest.RealNumberTextBox>(panel, "minTextBox");
+            var max = Field<UITest.RealNumberTextBox>(panel, "maxTextBox");
+            Func<string, Button> button = name => Field<Button>(panel, name);
+
+            // A loaded mesh lists its nets (original names) and layers (board names), all checked.
+            simulator.LoadMeshFromFile(File_("mesh.json"), true);
+            Assert.Equal(new[] { "VIN", "V OUT", "GND" }, nets.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.Equal(new[] { "Top Layer", "Inner Plane" }, layers.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.All(nets.Items.Cast<ListViewItem>().Concat(layers.Items.Cast<ListViewItem>()), i => Assert.True(i.Checked));
+            Assert.Equal(new[] { "VIN_top_1", "V_OUT_top_1", "GND_inner_plane_1", "ColorLegend" }, Meshes(simulator).Select(m => (string)m["Name"]));
+            Assert.Equal(0, min.TextValue);
+            Assert.Equal(3.3, max.TextValue, 6);
+
+            // Unchecking a layer and updating shows the rest, scaled over their own values.
+            layers.Items[1].Checked = false;
+            button("updateButton").PerformClick();
+            Assert.Equal(new[] { "VIN_top_1", "V_OUT_top_1", "ColorLegend" }, Meshes(simulator).Select(m => (string)m["Name"]));
+            Assert.Equal(3.1, min.TextValue, 6);
+
+            // Current density in A/mm^2: the scale follows the unit, the threshold is converted.
+            Field<RadioButton>(panel, "currentDensityRadioButton").Checked = true;
+            Assert.Equal(5e6, max.TextValue, 0);
+            Field<UITest.RealNumberTextBox>(panel, "thresholderTextBox").TextValue = 4.5e6;
+            Field<ComboBox>(panel, "currentDensityUnitComboBox").SelectedIndex = 1;
+            Assert.Equal(5, max.TextValue, 6);
+            Assert.Equal(4.5, Field<UITest.RealNumberTextBox>(panel, "thresholderTextBox").TextValue, 6);
+            Assert.Equal("A/mm^2", (string)Meshes(simulator).Last()["Texts"].Last()["Text"]);
+
+            // Fly to the vertex above the threshold (V_OUT's first, at 200,0 mil off the origin),
+            // in 3D; restoring puts back the view the board had.
+            button("view3DButton").PerformClick();
+            Assert.True(simulator.Board.GetState_View3D());
+            Assert.True(simulator.IsMeshIn3DMode());
+            button("buttonFlyTo").PerformClick();
+            Assert.Equal(new System.Drawing.Point(12000000, 10000000), Center(simulator.Board.GetState_ViewArea()));
+            button("restoreViewButton").PerformClick();
+            Assert.False(simulator.Board.GetState_View3D());
+            Assert.True(simulator.Board.GetState_ViewArea().IsEmpty);
+
+            // A manual range that is no range is refused with a message; the meshes stay.
+            Field<RadioButton>(panel, "manualRadioButton").Checked = true;
+            min.TextValue = 2;
+            max.TextValue = 1;
+            var shown = Board(simulator).Meshes.ToList();
+            var error = Capture(Console.Error, Console.SetError, () => button("updateButton").PerformClick());
+            Assert.Contains("The scale min and max values are invalid", error);
+            Assert.Equal(shown, Board(simulator).Meshes);
+
+            // Probe: each picked point shows the value under it in the next prompt.
+            Field<RadioButton>(panel, "voltageRadioButton").Checked = true;
+            Field<RadioButton>(panel, "autoRadioButton").Checked = true;
+            button("updateButton").PerformClick();
+            Board(simulator).ChosenLocations.Enqueue(new System.Drawing.Point(10500000, 10500000));
+            Board(simulator).ChosenLocations.Enqueue(new System.Drawing.Point(50000000, 50000000));
+            var prompts = Capture(Console.Out, Console.SetOut, () => button("probeButton").PerformClick()).Split('\n');
+            Assert.Contains("Voltage : 3.275V, VIN; Location: (0, 0, 1); Name: VIN_top_1", prompts[1]);
+            Assert.Contains("Click to get mesh information", prompts[2]);
+
+            button("clearMeshButton").PerformClick();
+            Assert.Empty(Board(simulator).Meshes);
+        }
+
+        private static System.Drawing.Point Center(System.Drawing.Rectangle r)
+        {
+            return new System.Drawing.Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
+        }
+    }
+}
