@@ -150,6 +150,85 @@ namespace Tests.Part006
             Assert.Empty(Board(simulator).Meshes);
         }
 
+        private SimulatorManager Simulator()
+        {
+            return new SimulatorManager(PCB.IPCB_ServerInterfaceHelper.LoadPCBBoardByPath(PCB.GlobalVars.PCBServer, File_("board.json")));
+        }
+
+        [Fact]
+        public void CsvReadersTakeSemicolonsCarryDeviceNamesAndDropShortRows()
+        {
+            var simulator = Simulator();
+            var source = new PDNAnalyzer.Data.CompPinModel("Source", new PDNAnalyzer.Data.ComponentObject("U1", "", ""), null, new PDNAnalyzer.Data.NetObject("VIN"), null) { VirtualCompName = "VS_U1" };
+            simulator.SourceCompModels.Add(source);
+            simulator.LoadCSVFile(File_("result.csv"));
+
+            // The source's two pin rows: total and largest pin current; the file is now in commas.
+            Assert.Equal(3.3, source.ResultData.Voltage);
+            Assert.Equal(1.0, source.ResultData.Current, 9);
+            Assert.Equal(0.75, source.ResultData.PinMaxCurrent);
+            Assert.DoesNotContain(";", File.ReadAllText(File_("result.csv")));
+
+            // A row short of fields is dropped.
+            File.WriteAllText(File_("pins.csv"), "Virtual;Pin;Component;Pin\nVS_U1;1;U1;1\nVS_U1;2;U1\nVL_U2;1;U2;1\n");
+            var rows = new PDNAnalyzer.Data.CsvPin2PinResult(File_("pins.csv")).Pin2Pins;
+            Assert.Equal(new[] { "VS_U1.1=U1.1", "VL_U2.1=U2.1" }, rows.Select(r => r.VirtualComponentDesignator + "." + r.VirtualPinDesignator + "=" + r.ComponentDesignator + "." + r.PinDesignator));
+        }
+
+        [Theory]
+        [InlineData("Vrm:VS_U1", "VS_U1", true)]
+        [InlineData("source:S1", "S1", true)]
+        [InlineData("Current:VL_U2", "VL_U2", false)]
+        [InlineData("Resistor:R1", "R1", false)]
+        [InlineData("U3", "U3", false)]
+        public void CsvDeviceIsKindAndName(string device, string name, bool supply)
+        {
+            var item = new PDNAnalyzer.Data.VoltCurrentItem { DeviceType = device };
+            Assert.Equal(name, item.GetCompName());
+            Assert.Equal(supply, item.IsPowerSupply());
+        }
+
+        /// <summary>Colours of VIN's first two vertices (3.3 V, 3.2 V; 1e6, 4e6 A/m^2) and the legend's last label and unit.</summary>
+        [Theory]
+        [InlineData(true, false, 0, 0, CurrentDensityUnit.APerM2, 0xFFCB0000u, 0xFFDB1E00u, "3.300", "V")]
+        [InlineData(true, true, 0, 6.6, CurrentDensityUnit.APerM2, 0xFF00CC00u, 0xFF00D30Fu, "6.600", "V")]
+        [InlineData(false, false, 0, 0, CurrentDensityUnit.APerM2, 0xFFFFC000u, 0xFFD91A00u, "5.000M", "A/m^2")]
+        [InlineData(false, true, 0, 4, CurrentDensityUnit.APerMM2, 0xFFFA5D00u, 0xFFCB0000u, "4.000", "A/mm^2")]
+        public void MeshColoursFollowTheScaleAndTheLegendTheUnit(bool voltage, bool manual, double min, double max, CurrentDensityUnit unit,
+            uint first, uint second, string lastLabel, string unitText)
+        {
+            var simulator = Simulator();
+            simulator.LoadMeshFromFile(File_("mesh.json"), voltage);
+            simulator.FilterMeshResult(new[] { "VIN", "V_OUTn2", "GND" }, new[] { "TOP", "INNER_PLANE" }, voltage, manual, min, max, unit);
+            var meshes = Meshes(simulator);
+            Assert.Equal(new[] { first, second }, meshes[0]["Colors"].Take(2).Select(c => (uint)c));
+            var texts = meshes.Last()["Texts"].Select(t => (string)t["Text"]).ToList();
+            Assert.Equal(new[] { lastLabel, unitText }, texts.Skip(7));
+        }
+
+        [Theory]
+        [InlineData(CurrentDensityUnit.APerM2, CurrentDensityUnit.APerMM2, 2e6, 2)]
+        [InlineData(CurrentDensityUnit.APerMM2, CurrentDensityUnit.APerMil2, 1, 0.64516)]
+        public void ThresholdFollowsTheUnitChange(CurrentDensityUnit from, CurrentDensityUnit to, double value, double expected)
+        {
+            var simulator = Simulator();
+            simulator.FilterMeshResult(new string[0], new string[0], false, false, 0, 0, from);
+            simulator.FilterMeshResult(new string[0], new string[0], false, false, 0, 0, to);
+            Assert.Equal(expected, simulator.GetCurrentDensityUnitValue(value), 9);
+        }
+
+        [Theory]
+        [InlineData("top", "Top Layer")]
+        [InlineData("BOTTOM", "Bottom Layer")]
+        [InlineData("INNER_PLANE", "Inner Plane")]
+        [InlineData("mechanical", "mechanical")]
+        public void OdbLayerNamesMapToTheBoardsLayers(string odbName, string layerName)
+        {
+            var simulator = Simulator();
+            Assert.Equal(layerName, simulator.GetLayerName(odbName));
+            Assert.Equal(odbName.ToLowerInvariant(), simulator.GetODBLayerName(layerName).ToLowerInvariant());
+        }
+
         private static System.Drawing.Point Center(System.Drawing.Rectangle r)
         {
             return new System.Drawing.Point(r.Left + r.Width / 2, r.Top + r.Height / 2);
