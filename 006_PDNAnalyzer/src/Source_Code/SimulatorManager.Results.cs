@@ -144,7 +144,7 @@ namespace PDNAnalyzer.Source_Code
         /// <summary>
         /// The copper and dielectric layers of the board, top to bottom, in metres: Z is the depth of
         /// the layer's top under the board's top. In the ODB++ export the outer signal layers are "top"
-        /// and "bottom", the others their names in lower case with spaces as '_'.
+        /// and "bottom", the others their names in lower case with '_' for all but letters and digits.
         /// </summary>
         private List<LayerInfo> GetLayersInfo()
         {
@@ -175,7 +175,7 @@ namespace PDNAnalyzer.Source_Code
                     Z2D = 0,
                     Thickness = (electrical != null ? electrical.GetState_CopperThickness() : dielectric.GetState_DielectricHeight()) * MetresPerCoord,
                     OdbName = electrical == null ? "" : id == PCB.TV6_Layer.eTopLayer ? "top" : id == PCB.TV6_Layer.eBottomLayer ? "bottom"
-                        : StringUtils.ReplaceInvalidChars(layer.GetState_LayerName().ToLowerInvariant()),
+                        : new string(layer.GetState_LayerName().ToLowerInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray()),
                 };
                 z += info.Thickness;
                 layersInfo.Add(info);
