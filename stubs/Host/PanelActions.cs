@@ -3,7 +3,7 @@
 // notifications it sends; the user's steps then act in their order, and the panel is printed after
 // each one.
 //   Host.exe [--test-mode] <plug-in> <board.json> --panel <view type>=<form type> [steps]
-//   steps: --pick <file>[|<file>...]   answers the next file dialog ("" cancels it)
+//   steps: --pick <file>[|<file>...]   answers the next file dialog
 //          --click <button text>       --select <row>[,<row>...]   --check <row>   --uncheck <row>
 //          --type <text>               (into the panel's text box)
 //          --wait <button text>        (until that button is enabled)   --sleep <seconds>
@@ -89,7 +89,7 @@ namespace Host
             switch (step)
             {
                 case "--pick":
-                    FileDialogs.Answer(value.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToArray());
+                    PanelPresses.AnswerFileDialogs(new[] { string.Join(" ", value.Split('|').Select(f => "\"" + Path.GetFullPath(f) + "\"")) });
                     break;
                 case "--click":
                     var button = controls.OfType<Button>().FirstOrDefault(b => b.Text == value);

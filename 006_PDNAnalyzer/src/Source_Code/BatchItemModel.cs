@@ -67,15 +67,9 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public bool IsValidSimulator(ref string message)
         {
-            if (Simulator == null || Simulator.Board == null)
+            if (Simulator.SourceCompModels.Count == 0 || Simulator.LoadCompModels.Count == 0)
             {
-                message = "The set-up has no board to simulate.";
-                return false;
-            }
-
-            if (Simulator.SourceCompModels.Count == 0)
-            {
-                message = "No power source is set in " + ConfigFileName + ".";
+                message = ConfigFileName + " sets no source or no load.";
                 return false;
             }
 
