@@ -48,8 +48,7 @@ namespace Tests.Part006
             Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
             client.RunCommand("RunPIDC", "");
             var simulator = Commands.MainPanelView.CurrentSimulator;
-            simulator.GetType().GetProperty("CorrectTextMap", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(simulator, new Dictionary<string, string> { { "V OUT", "V_OUTn2" } });
+            typeof(SimulatorManager).GetProperty("CorrectTextMap").SetValue(simulator, new Dictionary<string, string> { { "V OUT", "V_OUTn2" } });
             return simulator;
         }
 
@@ -150,6 +149,32 @@ namespace Tests.Part006
             Assert.Empty(Board(simulator).Meshes);
         }
 
+        [Fact]
+        public void ConnectionGraphicShowsSourceAndLoadResultsWithPassOrFailMarks()
+        {
+            var simulator = Start();
+            Assert.True(simulator.LoadFromTemplate(File_("setup.pidc_config")));
+            simulator.LoadCSVFile(File_("result.csv"));
+
+            var graphic = Commands.MainPanelView.Frm.Controls.OfType<PDNAnalyzer.ConnectionGraphicControl>().Single();
+            Assert.Equal("U1", graphic.SourceDesignator);
+            Assert.Equal(new[] { "VIN", "V OUT" }, graphic.PowerNets);
+            Assert.True(graphic.DrawResult);
+
+            // The source (1 A of at most 2 A) passes: green; the load (3.05 V under 3.1 V) fails: red.
+            using (var bitmap = new System.Drawing.Bitmap(graphic.Width, graphic.Height))
+            {
+                graphic.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, graphic.Width, graphic.Height));
+                Func<string, System.Drawing.Color> markAt = name =>
+                {
+                    var label = Field<Label>(graphic, name);
+                    return bitmap.GetPixel(label.Right + label.Height, label.Top + label.Height / 2);
+                };
+                Assert.Equal(System.Drawing.Color.Green.ToArgb(), markAt("srcCompLabel").ToArgb());
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), markAt("loadGraphicLabel").ToArgb());
+            }
+        }
+
         private SimulatorManager Simulator()
         {
             return new SimulatorManager(PCB.IPCB_ServerInterfaceHelper.LoadPCBBoardByPath(PCB.GlobalVars.PCBServer, File_("board.json")));
@@ -160,7 +185,9 @@ namespace Tests.Part006
         {
             var simulator = Simulator();
             var source = new PDNAnalyzer.Data.CompPinModel("Source", new PDNAnalyzer.Data.ComponentObject("U1", "", ""), null, new PDNAnalyzer.Data.NetObject("VIN"), null) { VirtualCompName = "VS_U1" };
+            var load = new PDNAnalyzer.Data.CompPinModel("Load", new PDNAnalyzer.Data.ComponentObject("U2", "", ""), null, new PDNAnalyzer.Data.NetObject("V OUT"), null) { VirtualCompName = "VL_U2" };
             simulator.SourceCompModels.Add(source);
+            simulator.LoadCompModels.Add(load);
             simulator.LoadCSVFile(File_("result.csv"));
 
             // The source's two pin rows: total and largest pin current; the file is now in commas.
@@ -168,6 +195,8 @@ namespace Tests.Part006
             Assert.Equal(1.0, source.ResultData.Current, 9);
             Assert.Equal(0.75, source.ResultData.PinMaxCurrent);
             Assert.DoesNotContain(";", File.ReadAllText(File_("result.csv")));
+            // The load's lowest pin voltage, with the drops of its first row.
+            Assert.Equal(new[] { 3.05, 0.15, 0.05 }, new[] { load.ResultData.Voltage, load.ResultData.VoltageDropOnPower, load.ResultData.VoltageDropOnGround });
 
             // A row short of fields is dropped.
             File.WriteAllText(File_("pins.csv"), "Virtual;Pin;Component;Pin\nVS_U1;1;U1;1\nVS_U1;2;U1\nVL_U2;1;U2;1\n");

@@ -43,7 +43,8 @@ namespace PDNAnalyzer.Data
 
     /// <summary>
     /// The mesh result file the solver writes: {"Children": [...]}, one Child per piece of copper
-    /// of a net on a layer, its Voltage and CurrentDensity holding one value per vertex.
+    /// of a net on a layer: vertices in the board's mils, one-based triangles, Voltage (V) and
+    /// CurrentDensity (A/m^2) holding one value per vertex.
     /// </summary>
     class JsonResult
     {

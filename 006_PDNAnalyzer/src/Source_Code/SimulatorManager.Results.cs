@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using PDNAnalyzer.AD;
 using PDNAnalyzer.Common;
 using PDNAnalyzer.Data;
 
@@ -34,9 +33,6 @@ namespace PDNAnalyzer.Source_Code
         private List<LayerInfo> layersInfo;
         /// <summary>The board's view before the PDN view first changed it; null when unchanged.</summary>
         private Tuple<bool, Rectangle> savedView;
-
-        /// <summary>Original net and designator names mapped to the corrected ones the solver saw.</summary>
-        internal Dictionary<string, string> CorrectTextMap { get; set; } = new Dictionary<string, string>();
 
         public bool IsVoltageResult() { return isVoltageResult; }
         public CurrentDensityUnit GetCurrentDencityResultUnit() { return currentDensityUnit; }
@@ -83,7 +79,7 @@ namespace PDNAnalyzer.Source_Code
         {
             var csvResult = new CsvResult();
             csvResult.LoadFromFile(csvFile);
-            foreach (CompPinModel model in SourceCompModels)
+            foreach (CompPinModel model in SourceCompModels.Concat(LoadCompModels))
             {
                 string name = model.VirtualCompName;
                 VoltCurrentItem item = csvResult.VoltCurrentResults.FirstOrDefault(i => i.GetCompName().Equals(name, StringComparison.OrdinalIgnoreCase));
@@ -255,6 +251,7 @@ namespace PDNAnalyzer.Source_Code
             minScaleValue = ToShownUnit(min);
             maxScaleValue = ToShownUnit(max);
 
+            // The solver's vertices are in the board's mils, as the host's ODB++ export writes them: no offset.
             List<IList<double>> vertices = shown.SelectMany(c => c.Vertices).Where(v => v.Count == 3).ToList();
             meshSettings = new JsonMeshConverter.Settings(min, max, MeshKind)
             {
@@ -264,8 +261,6 @@ namespace PDNAnalyzer.Source_Code
                 UseManualScaleValue = useManualScale,
                 CurrentDensityUnit = unit,
                 Is3DDisplayMode = Board.GetState_View3D(),
-                XOffset = JsonMeshConverter.ConvertCoordToMil(Board.GetState_XOrigin()),
-                YOffset = JsonMeshConverter.ConvertCoordToMil(Board.GetState_YOrigin()),
                 MinX = vertices.Count == 0 ? 0 : vertices.Min(v => v[0]),
                 MaxX = vertices.Count == 0 ? 0 : vertices.Max(v => v[0]),
                 MinY = vertices.Count == 0 ? 0 : vertices.Min(v => v[1]),
@@ -423,8 +418,7 @@ namespace PDNAnalyzer.Source_Code
         /// <summary>The board's components that have pads on both nets.</summary>
         public List<ComponentObject> GetCommonComponent(NetObject net1, NetObject net2)
         {
-            IADManager adManager = new ADManager();
-            return adManager.GetComponentList(Board).Where(c => c.IsConnectedToNet(net1) && c.IsConnectedToNet(net2)).ToList();
+            return Components.Where(c => c.IsConnectedToNet(net1) && c.IsConnectedToNet(net2)).ToList();
         }
     }
 }

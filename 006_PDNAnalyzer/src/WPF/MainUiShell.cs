@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DXP;
 using PDNAnalyzer.Source_Code;
@@ -16,6 +17,7 @@ namespace PDNAnalyzer.WPF
         private readonly Label boardLabel = new Label();
         private readonly ConnectionGraphicControl connectionGraphic = new ConnectionGraphicControl();
         private readonly SimulationBar simulationBar = new SimulationBar { Dock = DockStyle.Top };
+        private SimulatorManager simulator;
 
         public MainUiShell()
         {
@@ -27,6 +29,7 @@ namespace PDNAnalyzer.WPF
             Controls.Add(simulationBar);
             Controls.Add(boardLabel);
             simulationBar.RunEnded += (s, e) => { connectionGraphic.DrawResult = true; connectionGraphic.Invalidate(); };
+            simulationBar.SetupLoaded += (s, e) => ShowSimulator();
         }
 
         public ServerPanelForm GetForm()
@@ -65,9 +68,41 @@ namespace PDNAnalyzer.WPF
         public void SetState_FromServerDocument(IServerDocument pcbDoc, SimulatorManager simulator)
         {
             boardLabel.Text = "Board: " + Path.GetFileName(pcbDoc.GetFileName());
+            if (this.simulator != null)
+            {
+                this.simulator.CsvResultLoaded -= Simulator_CsvResultLoaded;
+            }
+
+            this.simulator = simulator;
+            simulator.CsvResultLoaded += Simulator_CsvResultLoaded;
             connectionGraphic.Init(simulator);
             simulationBar.SetSimulator(simulator);
             Enabled = true;
+            ShowSimulator();
+        }
+
+        private void Simulator_CsvResultLoaded(object sender, EventArgs e)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(ShowSimulator));
+                return;
+            }
+
+            ShowSimulator();
+        }
+
+        /// <summary>
+        /// The connection graphic shows the simulator's set-up: its source, its chain of power nets
+        /// over the reference net, and its first load; once results are read, theirs.
+        /// </summary>
+        private void ShowSimulator()
+        {
+            connectionGraphic.SourceDesignator = simulator.SourceCompModels.Count == 1 ? simulator.SourceCompModels[0].PwrComponent.Designator : "Source";
+            connectionGraphic.SetRefNet(simulator.RefNet);
+            connectionGraphic.SetPowerNets(simulator.PowerNets);
+            connectionGraphic.SetCurrentLoadPinModel(simulator.LoadCompModels.FirstOrDefault());
+            connectionGraphic.DrawResult = simulator.SourceCompModels.Concat(simulator.LoadCompModels).Any(m => m.ResultData.Inited);
             connectionGraphic.Invalidate();
         }
 

@@ -20,6 +20,9 @@ namespace PDNAnalyzer.WPF
         private readonly Label statusLabel = new Label { AutoSize = true, Padding = new Padding(0, 6, 0, 0) };
         private SimulatorManager simulator;
 
+        /// <summary>Raised when a set-up has been loaded into the simulator.</summary>
+        public event EventHandler SetupLoaded;
+
         /// <summary>Raised on the panel's thread when a run has ended.</summary>
         public event EventHandler RunEnded;
 
@@ -27,7 +30,14 @@ namespace PDNAnalyzer.WPF
         {
             Height = 32;
             Controls.AddRange(new Control[] { loadButton, saveButton, runButton, cancelButton, progressBar, statusLabel });
-            loadButton.Click += (s, e) => ShowSetup(LoadSaveConfig.LoadPIDCConfig(simulator) ? "Set-up loaded" : statusLabel.Text);
+            loadButton.Click += (s, e) =>
+            {
+                if (LoadSaveConfig.LoadPIDCConfig(simulator))
+                {
+                    ShowSetup("Set-up loaded");
+                    SetupLoaded?.Invoke(this, EventArgs.Empty);
+                }
+            };
             saveButton.Click += (s, e) => ShowSetup(LoadSaveConfig.SavePIDCConfig(simulator) ? "Set-up saved" : statusLabel.Text);
             runButton.Click += (s, e) =>
             {
