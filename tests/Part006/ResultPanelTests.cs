@@ -184,10 +184,9 @@ namespace Tests.Part006
         public void CsvReadersTakeSemicolonsCarryDeviceNamesAndDropShortRows()
         {
             var simulator = Simulator();
-            var source = new PDNAnalyzer.Data.CompPinModel("Source", new PDNAnalyzer.Data.ComponentObject("U1", "", ""), null, new PDNAnalyzer.Data.NetObject("VIN"), null) { VirtualCompName = "VS_U1" };
-            var load = new PDNAnalyzer.Data.CompPinModel("Load", new PDNAnalyzer.Data.ComponentObject("U2", "", ""), null, new PDNAnalyzer.Data.NetObject("V OUT"), null) { VirtualCompName = "VL_U2" };
-            simulator.SourceCompModels.Add(source);
-            simulator.LoadCompModels.Add(load);
+            Assert.True(simulator.LoadFromTemplate(File_("setup.pidc_config")));
+            var source = simulator.SourceCompModels.Single();
+            var load = simulator.LoadCompModels.Single();
             simulator.LoadCSVFile(File_("result.csv"));
 
             // The source's two pin rows: total and largest pin current; the file is now in commas.
