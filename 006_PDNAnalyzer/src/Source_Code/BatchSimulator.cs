@@ -168,10 +168,10 @@ namespace PDNAnalyzer.Source_Code
                 this.batchRunner.CancelAsync();
                 if (this.currentRunningItem != null)
                 {
-                    this.currentRunningItem.Simulator.CancelSolver();
-                    // This text is shown at once and is replaced by the Cancelled event's message
-                    // when the solver stops.
+                    // This text is shown at once and is replaced by the cancel's message when the
+                    // solver stops.
                     this.currentRunningItem.ResultString = "Cancelling";
+                    this.currentRunningItem.Simulator.CancelSolver();
                 }
             }
         }
