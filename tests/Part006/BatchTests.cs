@@ -163,8 +163,8 @@ namespace Tests.Part006
         {
             OpenWithSetups();
             File.Copy(Setup("light"), Setup("off"));
-            Import("light", "noload", "off", "heavy");
-            List.Items[2].Checked = false;
+            Import("light", "noload", "heavy", "off");
+            List.Items[3].Checked = false;
             All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "results");
 
             Click("Run");

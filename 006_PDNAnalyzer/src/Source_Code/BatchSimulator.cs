@@ -123,7 +123,10 @@ namespace PDNAnalyzer.Source_Code
                     return;
                 }
                 if (!batchItemModel.Enabled || batchItemModel.Simulator == null)
+                {
+                    this.batchRunner.ReportProgress(Convert.ToInt32(progressPercent));
                     continue;
+                }
 
                 var message = "";
                 var progressState = new ProgressState();
