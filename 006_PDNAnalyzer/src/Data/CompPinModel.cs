@@ -1,5 +1,3 @@
-// Declared for the build only: issue 5 (simulation) gives these their behaviour.
-using System;
 using System.Collections.Generic;
 
 namespace PDNAnalyzer.Data

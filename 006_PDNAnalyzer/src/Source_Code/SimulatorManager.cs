@@ -64,8 +64,7 @@ namespace PDNAnalyzer.Source_Code
         public List<NetObject> Nets { get; private set; }
         public List<ComponentObject> Components { get; private set; }
 
-        /// <summary>Names the export corrected (old to new) and renamed duplicate pins (unique id to new name).</summary>
-        public Dictionary<string, string> CorrectTextMap { get; private set; } = new Dictionary<string, string>();
+        /// <summary>The pins the export renamed for their duplicate numbers (unique id to new name); CorrectTextMap has the names it corrected.</summary>
         public Dictionary<string, string> IDNameMap { get; private set; } = new Dictionary<string, string>();
 
         public event EventHandler<SimulationProgressChangedEventArgs> SimulationProgressChanged;
@@ -270,7 +269,7 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public void Run(bool waitForEnd)
         {
-            if (IsRunningSimulation)
+            if (running)
             {
                 return;
             }
@@ -280,9 +279,19 @@ namespace PDNAnalyzer.Source_Code
                 simulatorAsync = new SimulatorAsync(this);
             }
 
+            // The last run's progress counter may still be winding down after its end.
+            WaitWhile(() => simulatorAsync.IsRunning());
             running = true;
             simulatorAsync.Start();
-            while (waitForEnd && IsRunningSimulation)
+            if (waitForEnd)
+            {
+                WaitWhile(() => IsRunningSimulation);
+            }
+        }
+
+        private static void WaitWhile(Func<bool> condition)
+        {
+            while (condition())
             {
                 if (SynchronizationContext.Current is WindowsFormsSynchronizationContext)
                 {
