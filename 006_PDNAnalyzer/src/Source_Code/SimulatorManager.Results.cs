@@ -34,6 +34,9 @@ namespace PDNAnalyzer.Source_Code
         /// <summary>The board's view before the PDN view first changed it; null when unchanged.</summary>
         private Tuple<bool, Rectangle> savedView;
 
+        /// <summary>Net and designator names the export corrected, original to corrected, as the solver saw them.</summary>
+        public Dictionary<string, string> CorrectTextMap { get; private set; } = new Dictionary<string, string>();
+
         public bool IsVoltageResult() { return isVoltageResult; }
         public CurrentDensityUnit GetCurrentDencityResultUnit() { return currentDensityUnit; }
         public bool GetIsUseManualScaleValue() { return useManualScaleValue; }
