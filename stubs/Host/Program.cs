@@ -13,9 +13,11 @@ namespace Host
     {
         public static int Main(string[] args)
         {
+            args = PanelPresses.TakeOptions(args);
             var testMode = args.Contains("--test-mode");
             args = Session.TakeOptions(args.Where(a => a != "--test-mode").ToArray());
             if (Dialogs.TryRun(args, testMode, out var dialogExitCode)) return dialogExitCode;
+            if (PanelActions.TryRun(args, testMode, out var panelExit)) return panelExit;
             if (HostActions.TryRun(args, testMode, out var exitCode)) return exitCode;
             if (args.Length < 3)
             {

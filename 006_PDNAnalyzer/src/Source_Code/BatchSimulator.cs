@@ -123,7 +123,10 @@ namespace PDNAnalyzer.Source_Code
                     return;
                 }
                 if (!batchItemModel.Enabled || batchItemModel.Simulator == null)
+                {
+                    this.batchRunner.ReportProgress(Convert.ToInt32(progressPercent));
                     continue;
+                }
 
                 var message = "";
                 var progressState = new ProgressState();
@@ -168,10 +171,10 @@ namespace PDNAnalyzer.Source_Code
                 this.batchRunner.CancelAsync();
                 if (this.currentRunningItem != null)
                 {
-                    this.currentRunningItem.Simulator.CancelSolver();
-                    // This text is shown at once and is replaced by the Cancelled event's message
-                    // when the solver stops.
+                    // This text is shown at once and is replaced by the cancel's message when the
+                    // solver stops.
                     this.currentRunningItem.ResultString = "Cancelling";
+                    this.currentRunningItem.Simulator.CancelSolver();
                 }
             }
         }

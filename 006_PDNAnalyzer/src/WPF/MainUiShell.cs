@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DXP;
 using PDNAnalyzer.Source_Code;
@@ -9,21 +10,26 @@ namespace PDNAnalyzer.WPF
 {
     /// <summary>
     /// The main panel: the connection graphic of the current board's simulator under a line that
-    /// names the board.
+    /// names the board and the simulation row (set-up, run, progress).
     /// </summary>
     public class MainUiShell : ServerPanelForm, IMainUI
     {
         private readonly Label boardLabel = new Label();
         private readonly ConnectionGraphicControl connectionGraphic = new ConnectionGraphicControl();
+        private readonly SimulationBar simulationBar = new SimulationBar { Dock = DockStyle.Top };
+        private SimulatorManager simulator;
 
         public MainUiShell()
         {
             boardLabel.Dock = DockStyle.Top;
             boardLabel.Text = "No PCB document";
             connectionGraphic.Dock = DockStyle.Fill;
-            ClientSize = new Size(connectionGraphic.Width, connectionGraphic.Height + boardLabel.Height);
+            ClientSize = new Size(connectionGraphic.Width, connectionGraphic.Height + boardLabel.Height + simulationBar.Height);
             Controls.Add(connectionGraphic);
+            Controls.Add(simulationBar);
             Controls.Add(boardLabel);
+            simulationBar.RunEnded += (s, e) => { connectionGraphic.DrawResult = true; connectionGraphic.Invalidate(); };
+            simulationBar.SetupLoaded += (s, e) => ShowSimulator();
         }
 
         public ServerPanelForm GetForm()
@@ -62,8 +68,41 @@ namespace PDNAnalyzer.WPF
         public void SetState_FromServerDocument(IServerDocument pcbDoc, SimulatorManager simulator)
         {
             boardLabel.Text = "Board: " + Path.GetFileName(pcbDoc.GetFileName());
+            if (this.simulator != null)
+            {
+                this.simulator.CsvResultLoaded -= Simulator_CsvResultLoaded;
+            }
+
+            this.simulator = simulator;
+            simulator.CsvResultLoaded += Simulator_CsvResultLoaded;
             connectionGraphic.Init(simulator);
+            simulationBar.SetSimulator(simulator);
             Enabled = true;
+            ShowSimulator();
+        }
+
+        private void Simulator_CsvResultLoaded(object sender, EventArgs e)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(ShowSimulator));
+                return;
+            }
+
+            ShowSimulator();
+        }
+
+        /// <summary>
+        /// The connection graphic shows the simulator's set-up: its source, its chain of power nets
+        /// over the reference net, and its first load; once results are read, theirs.
+        /// </summary>
+        private void ShowSimulator()
+        {
+            connectionGraphic.SourceDesignator = simulator.SourceCompModels.Count == 1 ? simulator.SourceCompModels[0].PwrComponent.Designator : "Source";
+            connectionGraphic.SetRefNet(simulator.RefNet);
+            connectionGraphic.SetPowerNets(simulator.PowerNets);
+            connectionGraphic.SetCurrentLoadPinModel(simulator.LoadCompModels.FirstOrDefault());
+            connectionGraphic.DrawResult = simulator.SourceCompModels.Concat(simulator.LoadCompModels).Any(m => m.ResultData.Inited);
             connectionGraphic.Invalidate();
         }
 
