@@ -173,6 +173,16 @@ namespace Tests.Part006
                 Assert.Equal(System.Drawing.Color.Green.ToArgb(), markAt("srcCompLabel").ToArgb());
                 Assert.Equal(System.Drawing.Color.Red.ToArgb(), markAt("loadGraphicLabel").ToArgb());
             }
+
+            // A double-click on the source or the load lists it with its result.
+            using (var source = new PDNAnalyzer.Dialogs.SourcePropertyDialog(simulator))
+            using (var load = new PDNAnalyzer.Dialogs.LoadPropertyDialog(simulator))
+            {
+                var sourceRow = source.Controls.OfType<DataGridView>().Single().Rows[0];
+                Assert.Equal("U1", sourceRow.Cells["Component"].Value);
+                Assert.Equal(true, sourceRow.Cells["Pass"].Value);
+                Assert.Equal(false, load.Controls.OfType<DataGridView>().Single().Rows[0].Cells["Pass"].Value);
+            }
         }
 
         private SimulatorManager Simulator()
