@@ -18,6 +18,7 @@ namespace Host
         private static readonly Queue<string> answers = new Queue<string>();
         private static readonly List<string> presses = new List<string>();
         private static System.Windows.Forms.Timer dialogTimer;
+        private static Thread dialogThread;
 
         /// <summary>Takes --press and --file out of the arguments and returns the rest.</summary>
         public static string[] TakeOptions(string[] args)
@@ -58,8 +59,11 @@ namespace Host
                 answers.Enqueue(path);
             }
 
-            if (dialogTimer == null)
+            // A form's timer ticks on the thread that made it, which must be the one whose dialogs show.
+            if (dialogTimer == null || dialogThread != Thread.CurrentThread)
             {
+                dialogTimer?.Dispose();
+                dialogThread = Thread.CurrentThread;
                 dialogTimer = new System.Windows.Forms.Timer { Interval = 100 };
                 dialogTimer.Tick += (s, e) => AnswerOpenDialog();
                 dialogTimer.Start();
@@ -92,11 +96,17 @@ namespace Host
             buttons.First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
         }
 
+        /// <summary>The enabled button with the text on a shown form; null when there is none.</summary>
+        public static Button FindButton(string text)
+        {
+            return Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(All).OfType<Button>()
+                .FirstOrDefault(b => b.Text == text && b.Enabled && b.Visible);
+        }
+
         /// <summary>Clicks the enabled button with the text on a shown form and waits while it is disabled; false when there is none.</summary>
         public static bool Press(string text, TimeSpan timeout)
         {
-            var button = Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(All).OfType<Button>()
-                .FirstOrDefault(b => b.Text == text && b.Enabled && b.Visible);
+            var button = FindButton(text);
             if (button == null)
             {
                 return false;

@@ -71,7 +71,8 @@ namespace PDNAnalyzer.Source_Code
 
         /// <summary>In a batch the results are kept and checked but not shown on the board.</summary>
         public bool RunInBatch { get; set; }
-        public bool IsRunningSimulation { get { return running || (simulatorAsync != null && simulatorAsync.IsRunning()); } }
+        /// <summary>From the start of a run until its end is reported.</summary>
+        public bool IsRunningSimulation { get { return running; } }
         public string MeshFile { get { return Path.Combine(GetSolverResultsFolder(), "Mesh.json"); } }
         public string CsvFile { get { return Path.Combine(GetSolverResultsFolder(), "VoltageCurrent.csv"); } }
         internal string OdbFile { get; private set; }
@@ -304,7 +305,7 @@ namespace PDNAnalyzer.Source_Code
 
         public void CancelSolver()
         {
-            if (simulatorAsync != null && IsRunningSimulation)
+            if (simulatorAsync != null && running)
             {
                 cancelled = true;
                 simulatorAsync.Cancel();
@@ -434,7 +435,8 @@ namespace PDNAnalyzer.Source_Code
                 var log = Path.Combine(GetSolverResultsFolder(), "solver.log");
                 try
                 {
-                    var program = Path.Combine(Path.GetDirectoryName(typeof(SimulatorManager).Assembly.Location), SolverProgram);
+                    // CodeBase is where the plug-in was loaded from, also when the assembly runs from a shadow copy.
+                    var program = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SimulatorManager).Assembly.CodeBase).LocalPath), SolverProgram);
                     var info = new ProcessStartInfo(program, "\"" + SettingsFile + "\"")
                     {
                         UseShellExecute = false, CreateNoWindow = true, RedirectStandardOutput = true, WorkingDirectory = GetSolverResultsFolder(),
