@@ -126,7 +126,7 @@ namespace Tests.Part006
             Assert.True(stages.SequenceEqual(stages.OrderBy(s => statuses.IndexOf(s))), string.Join(" ", statuses));
             Assert.DoesNotContain(-1, stages.Select(s => statuses.IndexOf(s)));
             var end = progress.Last(p => p.Status == ProgressStatus.EndSuccessfullly);
-            Assert.Equal(100, end.ProgressPercentage);
+            Assert.Equal((100, "Pass"), (end.ProgressPercentage, end.Message));
             Assert.False(simulator.IsRunningSimulation);
 
             // Ohm's law over the board: 1 A through R1 (0.1 ohm) and the copper leaves the load under 4.9 V.
@@ -134,6 +134,7 @@ namespace Tests.Part006
             Assert.InRange(Number(row[3]), 4.85, 4.9);
             Assert.Equal(("U1-1", "U1-2", 1.0), (row[1], row[2], Number(row[6])));
             Assert.Equal(1.0, simulator.SourceCompModels[0].ResultData.Current, 3);
+            Assert.Equal(Number(row[3]), simulator.LoadCompModels[0].ResultData.Voltage, 6);
             Assert.Equal(new[] { "GND", "VIN", "VOUT" }, simulator.GetSimulatorResultNets().OrderBy(n => n));
             Assert.Contains("VIN", ((PCB.PcbBoard)simulator.Board).Meshes.First());
 
@@ -165,6 +166,26 @@ namespace Tests.Part006
             Assert.Equal((ProgressStatus.EndFailed, "Simulation cancelled"), (end.Status, end.Message));
             Assert.False(File.Exists(simulator.CsvFile));
             Assert.NotNull(Host.PanelPresses.FindButton("Run"));
+        }
+
+        [Fact]
+        public void ARunInABatchEndsOnItsWorkerKeepsTheMeshOffTheBoardAndCachesItsResultForTheSetUp()
+        {
+            var simulator = Start();
+            Assert.True(simulator.LoadFromTemplate(Path_("setup.pidc_config")));
+            simulator.RunInBatch = true;
+            simulator.SetWorkingDirectory(Path_("batch") + "\\setup\\");
+            var worker = new Thread(() => simulator.Run(true));
+            worker.Start();
+            Assert.True(worker.Join(TimeSpan.FromMinutes(1)));
+
+            Assert.Equal((ProgressStatus.EndSuccessfullly, "Pass"), (progress.Last().Status, progress.Last().Message));
+            Assert.Equal(Path.Combine(Path_("batch"), "setup", "Results", "VoltageCurrent.csv"), simulator.CsvFile);
+            Assert.True(File.Exists(simulator.MeshFile));
+            Assert.Empty(((PCB.PcbBoard)simulator.Board).Meshes);
+            var cache = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(simulator.GetWorkingDirectory(), "PDNAnalyzer.odbcache")));
+            Assert.Equal(DXP.Utils.GetFileMD5Hash(Path_("setup.pidc_config")), (string)cache["ConfigCheckSum"]);
+            Assert.Equal(("Pass", simulator.CsvFile, simulator.MeshFile), ((string)cache["ResultString"], (string)cache["CsvFile"], (string)cache["MeshFile"]));
         }
 
         /// <summary>The solver process this test process started (others may run theirs).</summary>
