@@ -56,7 +56,7 @@ namespace Host
         {
             foreach (var path in paths)
             {
-                answers.Enqueue(path);
+                answers.Enqueue(System.IO.Path.GetFullPath(path));
             }
 
             // A form's timer ticks on the thread that made it, which must be the one whose dialogs show.
