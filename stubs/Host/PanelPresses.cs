@@ -54,9 +54,12 @@ namespace Host
         /// <summary>Queues answers for the next file dialogs, which are watched for from now on.</summary>
         public static void AnswerFileDialogs(IEnumerable<string> paths)
         {
+            // Mono's file dialog opens in the desktop folder and stops on a message box where it is missing.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
             foreach (var path in paths)
             {
-                answers.Enqueue(System.IO.Path.GetFullPath(path));
+                // A quoted list of several files is passed on as it is.
+                answers.Enqueue(path.StartsWith("\"") ? path : System.IO.Path.GetFullPath(path));
             }
 
             // A form's timer ticks on the thread that made it, which must be the one whose dialogs show.

@@ -27,6 +27,8 @@ namespace Tests.Part006
         public BatchTests()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // Mono's file dialog falls back to the desktop folder and stops on a message box where it is missing.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
         }
 
         public void Dispose()
