@@ -27,8 +27,6 @@ namespace Tests.Part006
         public BatchTests()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            // Mono's file dialog falls back to the desktop folder and stops on a message box where it is missing.
-            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
         }
 
         public void Dispose()
@@ -91,22 +89,8 @@ namespace Tests.Part006
         /// <summary>Picks the set-ups in the file dialog that Import shows, as the user does.</summary>
         private void Import(params string[] names)
         {
-            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().FullName.Contains("CommonDialog"));
-                    if (dialog != null)
-                    {
-                        timer.Stop();
-                        All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text =
-                            string.Join(" ", names.Select(n => "\"" + Setup(n) + "\""));
-                        All(dialog).OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                    }
-                };
-                timer.Start();
-                Click("Import");
-            }
+            Host.PanelPresses.AnswerFileDialogs(new[] { string.Join(" ", names.Select(n => "\"" + Setup(n) + "\"")) });
+            Click("Import");
         }
 
         private void WaitForTheBatch()
