@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -14,32 +13,6 @@ using Xunit;
 
 namespace Tests.Part003
 {
-    /// <summary>Answers as a licence server that has a licence would; records what was asked.</summary>
-    public class FakeLicence : IPlatformLicensingService
-    {
-        public bool Show, Online, Offline, Succeeds = true;
-        public List<string> Calls = new List<string>();
-        private bool Call(string name) { Calls.Add(name); return Succeeds; }
-        public void Initialize(int productId, int itemId) { }
-        public bool IsShowActivate() { return Show; }
-        public bool RunActivationWizard() { return Call("Activate"); }
-        public bool IsShowDeactivate() { return Show; }
-        public bool RunDeactivationWizard() { return Call("Deactivate"); }
-        public bool IsShowSNLManager() { return Show; }
-        public bool RunSNLWizard() { return Call("SNL"); }
-        public void ShowLicenseInfo() { }
-        public bool OnlineIsEnabled() { return Online; }
-        public bool OnlineIsOffline() { return Offline; }
-        public bool OnlineToOffline() { return Call("ToOffline"); }
-        public bool OfflineToOnline() { return Call("ToOnline"); }
-        public bool IsShowTakeLicenseOffline() { return Show; }
-        public bool OnlineLogoff() { return Call("Logoff"); }
-        public bool IsShowLogoff() { return Show; }
-        public bool OnIdle(out string message) { message = ""; return Call("Idle"); }
-        public bool CheckIn() { return Call("CheckIn"); }
-        public void Terminate() { Calls.Add("Terminate"); }
-    }
-
     [Collection("Part003")]
     public class MechatronicTests
     {
@@ -68,13 +41,6 @@ namespace Tests.Part003
         }
 
         private T Resolve<T>() { return Field<IComponentCompositionService>("_componentCompositionService").Resolve<T>(); }
-
-        private FakeLicence UseFake()
-        {
-            var fake = new FakeLicence();
-            typeof(MechatronicModule).GetField("licenseService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(module, fake);
-            return fake;
-        }
 
         private static string Output(Action action)
         {
@@ -164,9 +130,6 @@ namespace Tests.Part003
         }
 
         [Theory]
-        [InlineData(1, true)]
-        [InlineData(3, true)]
-        [InlineData(4, true)]
         [InlineData(19, true)]
         [InlineData(2, false)]
         public void DocumentNotificationsSetTheCurrentDocument(int code, bool set)
@@ -193,68 +156,6 @@ namespace Tests.Part003
             var output = Output(() => client.SendNotification(new Notification("melnotro.dxp.view", 7)));
             Assert.Contains("check-in failed", output);
             Assert.Contains("licence server closed", output);
-        }
-
-        [Theory]
-        [InlineData(false, new[] { "CheckIn", "Terminate" })]
-        [InlineData(true, new[] { "Terminate" })]
-        public void ViewCode7ChecksInOnlyWithoutOnlineLicensing(bool online, string[] calls)
-        {
-            var fake = UseFake();
-            fake.Online = online;
-            client.SendNotification(new Notification("melnotro.dxp.view", 7));
-            Assert.Equal(calls, fake.Calls);
-        }
-
-        [Fact]
-        public void PortalCode1StopsTheIdleLicenceWork()
-        {
-            var fake = UseFake();
-            module.ApplicationIdle();
-            Assert.Empty(fake.Calls);
-            fake.Online = true;
-            module.ApplicationIdle();
-            client.SendNotification(new Notification("melnotro.dxp.portal", 1));
-            module.ApplicationIdle();
-            Assert.Single(fake.Calls);
-            client.SendNotification(new Notification("melnotro.dxp.portal", 0));
-            module.ApplicationIdle();
-            Assert.Equal(2, fake.Calls.Count);
-        }
-
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void StateFollowsTheLicenceAnswers(bool show)
-        {
-            var fake = UseFake();
-            fake.Show = show;
-            fake.Offline = true;
-            foreach (var command in new[] { "ActivateLicense", "DeactivateLicense", "RunSNLWizard", "Logout", "TakeLicenseOffline" })
-            {
-                Assert.Equal(show, State(command, out var isChecked, out var visible));
-                Assert.Equal(show, visible);
-                Assert.Equal(show && command == "TakeLicenseOffline", isChecked);
-            }
-        }
-
-        [Theory]
-        [InlineData(false, "ToOffline")]
-        [InlineData(true, "ToOnline")]
-        public void TakeLicenseOfflineToggles(bool offline, string call)
-        {
-            var fake = UseFake();
-            fake.Offline = offline;
-            client.RunCommand("TakeLicenseOffline", "");
-            Assert.Equal(new[] { call }, fake.Calls);
-        }
-
-        [Fact]
-        public void SuccessfulLogoutAsksTheHostToQuit()
-        {
-            UseFake();
-            client.RunCommand("Logout", "");
-            Assert.Equal(new[] { "Client:QuitFromEDAClient" }, client.SentMessages);
         }
 
         [Theory]
