@@ -7,7 +7,6 @@ using System.Collections;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Host
@@ -22,9 +21,7 @@ namespace Host
                 return false;
             }
 
-            var client = new DXP.Client { TestMode = testMode };
-            DXP.GlobalVars.Client = client;
-            client.OpenBoard(args[1]);
+            var client = Program.StartClient(args[1], testMode);
             var module = Program.LoadPlugin(client, args[0]);
             var form = (Form)Activator.CreateInstance(module.GetType().Assembly.GetType(args[3], true));
             foreach (var e in form.GetType().GetEvents(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -39,11 +36,7 @@ namespace Host
             if (testMode)
             {
                 form.Show();
-                for (int i = 0; i < 20; i++)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(25);
-                }
+                PanelActions.Pump(500);
 
                 Print(form);
                 form.Close();

@@ -31,9 +31,7 @@ namespace Host
                 return true;
             }
 
-            var client = new Client { TestMode = testMode };
-            GlobalVars.Client = client;
-            client.OpenBoard(args[1]);
+            var client = Program.StartClient(args[1], testMode);
             var module = (ServerModule)Program.LoadPlugin(client, args[0]);
             Console.WriteLine("loaded " + module.GetType().FullName);
             if (first > 2)

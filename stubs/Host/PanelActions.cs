@@ -39,9 +39,7 @@ namespace Host
                 return true;
             }
 
-            var client = new DXP.Client { TestMode = testMode };
-            DXP.GlobalVars.Client = client;
-            client.OpenBoard(args[1]);
+            var client = Program.StartClient(args[1], testMode);
             Console.WriteLine("loaded " + Program.LoadPlugin(client, args[0]).GetType().FullName);
             var view = OpenPanel(client, args[0], args[3]);
             Print(view);
@@ -158,7 +156,8 @@ namespace Host
             while (watch.ElapsedMilliseconds < milliseconds);
         }
 
-        private static IEnumerable<Control> All(Control parent)
+        /// <summary>Every control inside the parent, at any depth.</summary>
+        public static IEnumerable<Control> All(Control parent)
         {
             foreach (Control child in parent.Controls)
             {

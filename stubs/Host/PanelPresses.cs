@@ -73,11 +73,6 @@ namespace Host
             }
         }
 
-        private static IEnumerable<Control> All(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-        }
-
         private static void AnswerOpenDialog()
         {
             var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().FullName.Contains("CommonDialog"));
@@ -86,7 +81,7 @@ namespace Host
                 return;
             }
 
-            var buttons = All(dialog).OfType<Button>().ToList();
+            var buttons = PanelActions.All(dialog).OfType<Button>().ToList();
             if (answers.Count == 0)
             {
                 buttons.First(b => b.Text == "Cancel").PerformClick();
@@ -95,14 +90,14 @@ namespace Host
 
             var path = answers.Dequeue();
             Console.WriteLine("[file dialog] " + dialog.Text + ": " + path);
-            All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
+            PanelActions.All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
             buttons.First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
         }
 
         /// <summary>The enabled button with the text on a shown form; null when there is none.</summary>
         public static Button FindButton(string text)
         {
-            return Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(All).OfType<Button>()
+            return Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(PanelActions.All).OfType<Button>()
                 .FirstOrDefault(b => b.Text == text && b.Enabled && b.Visible);
         }
 

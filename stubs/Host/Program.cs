@@ -26,9 +26,7 @@ namespace Host
                 return 2;
             }
 
-            var client = new DXP.Client { TestMode = testMode };
-            DXP.GlobalVars.Client = client;
-            client.OpenBoard(args[1]);
+            var client = StartClient(args[1], testMode);
             if (args[2] == "--output-job")
             {
                 return RunOutputJob(client, args[0], args.Length > 3 ? args[3] : "");
@@ -48,6 +46,15 @@ namespace Host
             Console.WriteLine("ran " + command);
             Session.Finish(client, testMode);
             return 0;
+        }
+
+        /// <summary>Starts the client with the board open as its current document.</summary>
+        public static DXP.Client StartClient(string boardPath, bool testMode)
+        {
+            var client = new DXP.Client { TestMode = testMode };
+            DXP.GlobalVars.Client = client;
+            client.OpenBoard(boardPath);
+            return client;
         }
 
         /// <summary>Loads the plug-in assembly and calls its factory as the host does.</summary>

@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Host
@@ -71,11 +70,7 @@ namespace Host
 
             if (panels.Count > 0 && testMode)
             {
-                for (int i = 0; i < 20; i++)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(25);
-                }
+                PanelActions.Pump(500);
             }
             else if (panels.Count > 0)
             {

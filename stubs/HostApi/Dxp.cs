@@ -134,14 +134,20 @@ namespace DXP
         /// <summary>Asks a command's state; a command without a state procedure is enabled.</summary>
         public bool GetCommandState(string argCommandId, IServerDocumentView argView, string argParameters, out bool enabled)
         {
-            enabled = false;
+            return GetCommandState(argCommandId, argView, argParameters, out enabled, out _, out _);
+        }
+
+        /// <summary>Asks a command's full state as the host does before showing it in a menu.</summary>
+        public bool GetCommandState(string argCommandId, IServerDocumentView argView, string argParameters,
+            out bool enabled, out bool isChecked, out bool visible)
+        {
+            enabled = isChecked = visible = false;
             if (!commands.TryGetValue(argCommandId, out var command))
             {
                 return false;
             }
 
-            enabled = true;
-            bool isChecked = false, visible = true;
+            enabled = visible = true;
             string caption = argCommandId, imageFile = "";
             command.Item2?.Invoke(argView, ref argParameters, ref enabled, ref isChecked, ref visible, ref caption, ref imageFile);
             return true;

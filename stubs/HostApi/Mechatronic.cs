@@ -93,25 +93,6 @@ namespace DXP
         protected virtual void ApplicationIdleImpl() { }
     }
 
-    public partial class CommandLauncher
-    {
-        /// <summary>Asks a command's full state as the host does before showing it in a menu.</summary>
-        public bool GetCommandState(string argCommandId, IServerDocumentView argView, string argParameters,
-            out bool enabled, out bool isChecked, out bool visible)
-        {
-            enabled = isChecked = visible = false;
-            if (!commands.TryGetValue(argCommandId, out var command))
-            {
-                return false;
-            }
-
-            enabled = visible = true;
-            string caption = argCommandId, imageFile = "";
-            command.Item2?.Invoke(argView, ref argParameters, ref enabled, ref isChecked, ref visible, ref caption, ref imageFile);
-            return true;
-        }
-    }
-
     public partial interface ISecurityManager
     {
         void RefreshLicenseInformation();

@@ -59,14 +59,9 @@ namespace Tests.Part006
             view = (BatchProcessView)Host.PanelActions.OpenPanel(client, assembly, typeof(BatchProcessView).FullName + "=" + typeof(BatchProcessPanel).FullName);
         }
 
-        private Button Button(string text) { return All(view.Frm).OfType<Button>().Single(b => b.Text == text); }
+        private Button Button(string text) { return Host.PanelActions.All(view.Frm).OfType<Button>().Single(b => b.Text == text); }
 
-        private static System.Collections.Generic.IEnumerable<Control> All(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-        }
-
-        private ListView List { get { return All(view.Frm).OfType<ListView>().Single(); } }
+        private ListView List { get { return Host.PanelActions.All(view.Frm).OfType<ListView>().Single(); } }
 
         private BatchItemModel Item(string name) { return view.BatchItemModels.SingleOrDefault(i => i.ConfigFileName == name); }
 
@@ -114,7 +109,7 @@ namespace Tests.Part006
             }
 
             Open(Board("a", PdnBoard));
-            All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "out");
+            Host.PanelActions.All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "out");
         }
 
         /// <summary>A cache in the set-up's result folder as a finished run leaves it.</summary>
@@ -151,7 +146,7 @@ namespace Tests.Part006
             File.Copy(Setup("light"), Setup("off"));
             Import("light", "noload", "heavy", "off");
             List.Items[3].Checked = false;
-            All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "results");
+            Host.PanelActions.All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "results");
 
             Click("Run");
             Assert.False(Button("Run").Enabled);
@@ -165,7 +160,7 @@ namespace Tests.Part006
             Assert.Equal(new[] { "heavy", "light" }, Directory.GetDirectories(Path.Combine(work, "results")).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Equal(Path.Combine(work, "results", "heavy", "Results", "VoltageCurrent.csv"), Item("heavy").CsvFile);
             Assert.True(Item("light").ResultFileExisted && Item("heavy").ResultFileExisted);
-            Assert.Equal(100, All(view.Frm).OfType<ProgressBar>().Single().Value);
+            Assert.Equal(100, Host.PanelActions.All(view.Frm).OfType<ProgressBar>().Single().Value);
             Assert.True(Button("Run").Enabled);
             Assert.False(Button("Cancel").Enabled);
         }
@@ -189,7 +184,7 @@ namespace Tests.Part006
                 }
 
                 Host.PanelActions.Notify(client, view, 3, client.OpenDocument("PCB", other));
-                Assert.Equal(Path.Combine(work, "out"), All(view.Frm).OfType<TextBox>().Single().Text);
+                Assert.Equal(Path.Combine(work, "out"), Host.PanelActions.All(view.Frm).OfType<TextBox>().Single().Text);
                 Assert.True(Button("Cancel").Enabled);
                 Click("Cancel");
                 Assert.False(Button("Cancel").Enabled);
@@ -236,7 +231,7 @@ namespace Tests.Part006
             Assert.Same(Item("light").Simulator, Commands.MainPanelView.CurrentSimulator);
             var resultPanel = ((ServerPanelView)client.GetServerViewFromName("PDNResultPanel")).Frm;
             Assert.True(resultPanel.Visible);
-            var nets = All(resultPanel).OfType<ListView>().Select(l => l.Items.Cast<ListViewItem>().Select(i => i.Text)).ToList();
+            var nets = Host.PanelActions.All(resultPanel).OfType<ListView>().Select(l => l.Items.Cast<ListViewItem>().Select(i => i.Text)).ToList();
             Assert.Contains(nets, l => l.SequenceEqual(new[] { "VIN", "VOUT", "GND" }));
         }
 
@@ -260,7 +255,7 @@ namespace Tests.Part006
             Assert.Equal(new[] { "heavy" }, List.Items.Cast<ListViewItem>().Select(r => r.Text));
             Assert.False(Button("Remove").Enabled);
 
-            All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "elsewhere");
+            Host.PanelActions.All(view.Frm).OfType<TextBox>().Single().Text = Path.Combine(work, "elsewhere");
             Assert.Equal(Path.Combine(work, "elsewhere"), view.ResultOutputFolder);
             Click("Clear");
             Assert.Empty(List.Items);
@@ -273,7 +268,7 @@ namespace Tests.Part006
             var a = Board("a");
             var b = Board("b");
             Open(a);
-            var box = All(view.Frm).OfType<TextBox>().Single();
+            var box = Host.PanelActions.All(view.Frm).OfType<TextBox>().Single();
             Assert.Equal(Path.Combine(work, "a", "PDNAnalyzer_BatchResults"), box.Text);
 
             Host.PanelActions.Notify(client, view, 3, client.OpenDocument("PCB", b));
