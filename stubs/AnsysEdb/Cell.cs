@@ -139,11 +139,6 @@ namespace Ansys.Ansoft.Edb.Cell
             return net;
         }
 
-        public static Net FindByName(Layout layout, string name)
-        {
-            return layout.Objects.OfType<Net>().FirstOrDefault(n => n.name == name) ?? new Net(name) { isNull = true };
-        }
-
         /// <summary>The net's name as written on the objects connected to it; empty for no net.</summary>
         internal static string NameOf(Net net) { return net == null || net.IsNull() ? "" : net.name; }
 

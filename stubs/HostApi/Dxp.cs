@@ -78,10 +78,7 @@ namespace DXP
         /// <summary>Opens a board file (kind "PCB") and makes it the current document.</summary>
         public IServerDocument OpenBoard(string path)
         {
-            var document = new ServerDocument("PCB", System.IO.Path.GetFullPath(path));
-            Documents.Add(document);
-            CurrentView = new ServerDocumentView(document);
-            return document;
+            return OpenDocument("PCB", path);
         }
 
         public ServerModule FindModuleForCommand(string command)
@@ -92,8 +89,14 @@ namespace DXP
         /// <summary>Runs a command on the module that registered it; false when none did.</summary>
         public bool RunCommand(string command, string parameters)
         {
+            return RunCommand(command, parameters, CurrentView);
+        }
+
+        /// <summary>Runs a command in the given view on the module that registered it; false when none did.</summary>
+        public bool RunCommand(string command, string parameters, IServerDocumentView view)
+        {
             var module = FindModuleForCommand(command);
-            return module != null && module.CommandLauncher.LaunchCommand(command, CurrentView, parameters);
+            return module != null && module.CommandLauncher.LaunchCommand(command, view, parameters);
         }
 
         public void SendNotification(INotification notification)

@@ -152,12 +152,8 @@ namespace DXP
     {
         public SecurityManager SecurityManager { get; } = new SecurityManager();
 
-        /// <summary>The messages sent to the host, such as a request to quit.</summary>
-        public List<string> SentMessages { get; } = new List<string>();
-
         public void SendMessage(string argMessage, ref string argParameters, object argContext)
         {
-            SentMessages.Add(argMessage);
             Console.WriteLine("[host] message " + argMessage);
         }
 

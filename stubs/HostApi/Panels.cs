@@ -61,18 +61,6 @@ namespace DXP
         }
     }
 
-    /// <summary>A notification about the client itself (e.g. that it is quitting).</summary>
-    public partial class SystemNotification : INotification
-    {
-        private readonly int code;
-
-        public SystemNotification(int code) { this.code = code; }
-
-        public int GetNotificationCode() { return code; }
-        public string GetNotificationType() { return "melnotro.dxp.system"; }
-        public object GetNotificationData() { return null; }
-    }
-
     public partial interface IClientAPI_Interface
     {
         string SpecialFolder_MelnotroExtensions();
@@ -95,7 +83,6 @@ namespace DXP
     {
         public List<IServerView> ServerViews { get; } = new List<IServerView>();
         public bool Quitting { get; private set; }
-        public List<string> HandledExceptions { get; } = new List<string>();
 
         /// <summary>The host's data folder: its options, extensions and application data live here.</summary>
         public string DataFolder { get; set; } = Environment.GetEnvironmentVariable("MELNOTRO_HOST_DATA")
@@ -112,7 +99,6 @@ namespace DXP
 
         public void HandleException(string argMessage)
         {
-            HandledExceptions.Add(argMessage);
             Console.Error.WriteLine("[exception] " + argMessage);
         }
 
@@ -155,7 +141,7 @@ namespace DXP
         public void Quit()
         {
             Quitting = true;
-            SendNotification(new SystemNotification(0));
+            SendNotification(new Notification("melnotro.dxp.system", 0));
             foreach (var view in ServerViews.OfType<ServerPanelView>().Where(v => !v.Frm.IsDisposed))
             {
                 view.Frm.Hide();
@@ -183,9 +169,7 @@ namespace DXP
         /// <summary>Runs a command on the module that registered it, as the host's message router does.</summary>
         public static void MessageRouterSendCommandToModule(string argCommand, string argParameters, IServerDocumentView argView)
         {
-            var client = GlobalVars.Client as Client;
-            var module = client?.FindModuleForCommand(argCommand);
-            module?.CommandLauncher.LaunchCommand(argCommand, argView, argParameters);
+            (GlobalVars.Client as Client)?.RunCommand(argCommand, argParameters, argView);
         }
 
         /// <summary>The MD5 of a file as hexadecimal; "" when the file is missing.</summary>

@@ -534,7 +534,6 @@ namespace PCB
     {
         int GetState_Count();
         IPCB_Contour GetState_Contour(int index);
-        bool GetState_IsHole(int index);
     }
 
     public partial interface IPCB_ContourMaker

@@ -52,8 +52,7 @@ namespace PCB
             }
 
             var client = DXP.GlobalVars.Client as DXP.Client;
-            var isOpen = client != null && client.Documents.Any(d => string.Equals(d.GetFileName(), path, StringComparison.OrdinalIgnoreCase));
-            return isOpen ? LoadBoard(path) : null;
+            return client?.GetDocumentByPath(path) != null ? LoadBoard(path) : null;
         }
 
         public IPCB_Primitive PCBObjectFactory(TObjectId objectId, TDimensionKind dimensionKind, TObjectCreationMode creationMode)

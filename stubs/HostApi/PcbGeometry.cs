@@ -24,11 +24,8 @@ namespace PCB
     public partial class PcbGeometricPolygon : IPCB_GeometricPolygon
     {
         public List<PcbContour> Contours { get; } = new List<PcbContour>();
-        public int HoleCount { get; set; }
         public int GetState_Count() { return Contours.Count; }
         public IPCB_Contour GetState_Contour(int index) { return Contours[index]; }
-        /// <summary>Contour 0 is the outline; the last HoleCount contours are holes.</summary>
-        public bool GetState_IsHole(int index) { return index >= Contours.Count - HoleCount && index > 0; }
     }
 
     public partial class PcbContourMaker : IPCB_ContourMaker
@@ -87,7 +84,6 @@ namespace PCB
                 case PcbRegion region:
                     result.Contours.Add(region.Outline);
                     result.Contours.AddRange(region.Holes);
-                    result.HoleCount = region.Holes.Count;
                     break;
             }
 
