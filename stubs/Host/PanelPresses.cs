@@ -3,7 +3,7 @@
 //                   that disables itself (as a panel's Run does) is waited for until it is enabled
 //                   again; then the texts of the labels beside it are printed.
 //   --file=<path>   is the answer to the next file dialog (open or save), typed into its file name box
-//                   and accepted. A file dialog with no answer left is cancelled.
+//                   and accepted. With --file given, a file dialog with no answer left is cancelled.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,7 +24,12 @@ namespace Host
         public static string[] TakeOptions(string[] args)
         {
             presses.AddRange(args.Where(a => a.StartsWith("--press=")).Select(a => a.Substring(8)));
-            AnswerFileDialogs(args.Where(a => a.StartsWith("--file=")).Select(a => a.Substring(7)));
+            var files = args.Where(a => a.StartsWith("--file=")).Select(a => a.Substring(7)).ToList();
+            if (files.Count > 0)
+            {
+                // Watching for dialogs needs a display: only a run that answers them watches.
+                AnswerFileDialogs(files);
+            }
             if (presses.Count > 0)
             {
                 var pressTimer = new System.Windows.Forms.Timer { Interval = 50 };
