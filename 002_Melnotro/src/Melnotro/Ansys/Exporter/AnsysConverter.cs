@@ -67,7 +67,7 @@ namespace Melnotro.Ansys.Exporter
                 {
                     var def = GetPadstackDef(AnsysHelper.CreatePadStackDefData(board, pcbVia, false), "Via");
                     var via = PadstackInstance.Create(layout, GetNet(pcbVia), "", def,
-                        ToPointData(pcbVia.GetState_XLocation(), pcbVia.GetState_YLocation()), 0, null, null, null, null);
+                        AnsysHelper.ToPointData(pcbVia.GetState_XLocation(), pcbVia.GetState_YLocation()), 0, null, null, null, null);
                     AnsysHelper.SetLayerMapping(layout, via, false);
                 }
                 ProgressReportingService.ProgressStep();
@@ -106,6 +106,7 @@ namespace Melnotro.Ansys.Exporter
             double elevation = pcbLayers.Sum(l => GetThickness(l));
             foreach (var pcbLayer in pcbLayers)
             {
+                var thickness = GetThickness(pcbLayer);
                 var layerType = AnsysHelper.GetLayerType(pcbLayer);
                 var materialName = AnsysHelper.GetLayerMaterialName(pcbLayer);
                 // Each dielectric keeps its own permittivity in a material of its own.
@@ -122,8 +123,8 @@ namespace Melnotro.Ansys.Exporter
                     electricalLayers.Include(IPCB_LayerObjectHelper.V7_LayerID(pcbLayer));
                 }
 
-                elevation -= GetThickness(pcbLayer);
-                var layer = StackupLayer.Create(pcbLayer.GetState_LayerName(), layerType, AnsysHelper.ToMilStr(GetThickness(pcbLayer)),
+                elevation -= thickness;
+                var layer = StackupLayer.Create(pcbLayer.GetState_LayerName(), layerType, AnsysHelper.ToMilStr(thickness),
                     AnsysHelper.ToMilStr(elevation), materialName);
                 var color = AnsysHelper.GetLayerDefaultColor(pcbLayer);
                 if (color != null)
@@ -158,11 +159,6 @@ namespace Melnotro.Ansys.Exporter
         private Net GetNet(IPCB_Primitive pcbPrimitive)
         {
             return GetNet(pcbPrimitive.GetState_Net()?.GetState_Name());
-        }
-
-        private static PointData ToPointData(double x, double y)
-        {
-            return new PointData(AnsysHelper.ToMilStrX(x), AnsysHelper.ToMilStrY(y));
         }
 
         /// <summary>Tracks of one net, layer and width joined end to end into paths.</summary>
@@ -251,7 +247,7 @@ namespace Melnotro.Ansys.Exporter
                 var designator = pcbPad.GetState_Component()?.GetState_Name().GetState_Text();
                 padInstances[pcbPad] = instance = PadstackInstance.Create(layout, GetNet(netName),
                     designator == null ? pcbPad.GetState_Name() : designator + "-" + pcbPad.GetState_Name(), def,
-                    ToPointData(pcbPad.GetState_XLocation(), pcbPad.GetState_YLocation()), MathUtils.ToRad(pcbPad.GetState_Rotation()),
+                    AnsysHelper.ToPointData(pcbPad.GetState_XLocation(), pcbPad.GetState_YLocation()), MathUtils.ToRad(pcbPad.GetState_Rotation()),
                     null, null, null, null);
                 AnsysHelper.SetLayerMapping(layout, instance, pcbPad.GetState_Layer() == TV6_Layer.eBottomLayer);
             }
@@ -276,7 +272,7 @@ namespace Melnotro.Ansys.Exporter
 
                 var group = ComponentGroup.Create(layout, pcbComponent.GetState_Name().GetState_Text(), pcbComponent.GetState_Pattern());
                 group.SetPlacementLayer(Layer.FindByName(layout.GetLayerCollection(), PcbHelper.GetPrimitiveLayerName(board, pcbComponent)));
-                group.SetLocation(ToPointData(pcbComponent.GetState_XLocation(), pcbComponent.GetState_YLocation()), pcbComponent.GetState_Rotation().ToRad());
+                group.SetLocation(AnsysHelper.ToPointData(pcbComponent.GetState_XLocation(), pcbComponent.GetState_YLocation()), pcbComponent.GetState_Rotation().ToRad());
                 group.SetValue(pcbComponent.GetParameter().FindByName("Value"));
                 foreach (var pcbPad in pcbPads)
                 {

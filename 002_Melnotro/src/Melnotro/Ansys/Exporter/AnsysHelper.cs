@@ -60,7 +60,7 @@ namespace Melnotro.Ansys.Exporter
             return ToPointData(p.X, p.Y);
         }
 
-        private static PointData ToPointData(double x, double y)
+        internal static PointData ToPointData(double x, double y)
         {
             return new PointData(
                 (Value)ToMilStrX(x),
