@@ -195,10 +195,9 @@ namespace PDNAnalyzer.Source_Code
 
                 serverDoc = adManager.GetDocumentByPath(docPath);
 
-                // The main panel is bound to this simulator before the panels are shown, so the
-                // result panel gets it too, and before the mesh and CSV are loaded into it.
-                Commands.MainPanelView.SetState_FromServerDocument(serverDoc, item.Simulator);
-                Commands.ShowMainAndResultPanel(serverDoc);
+                // Both panels are shown bound to this simulator before the mesh and CSV are loaded
+                // into it.
+                Commands.ShowMainAndResultPanel(serverDoc, item.Simulator);
                 
                 item.Simulator.LoadMeshFromFile(item.MeshFile, true);
                 item.Simulator.LoadCSVFile(item.CsvFile);

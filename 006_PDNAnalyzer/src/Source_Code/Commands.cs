@@ -60,12 +60,12 @@ namespace PDNAnalyzer.Source_Code
         }
 
         /// <summary>
-        /// Shows the main panel for the document's board and the result panel for the same
-        /// simulator.
+        /// Shows the main panel for the document's board, with the given simulator or the board's
+        /// own, and the result panel for the same simulator.
         /// </summary>
-        public static void ShowMainAndResultPanel(IServerDocument serverDocument)
+        public static void ShowMainAndResultPanel(IServerDocument serverDocument, SimulatorManager simulator = null)
         {
-            MainPanelView.SetState_FromServerDocument(serverDocument, null);
+            MainPanelView.SetState_FromServerDocument(serverDocument, simulator);
             MainPanelView.Show();
 
             ResultPanelView resultPanelView = GlobalVars.Client.GetServerViewFromName(ResultPanelName) as ResultPanelView;

@@ -28,7 +28,6 @@ namespace PDNAnalyzer.WPF
             Controls.Add(connectionGraphic);
             Controls.Add(simulationBar);
             Controls.Add(boardLabel);
-            simulationBar.RunEnded += (s, e) => { connectionGraphic.DrawResult = true; connectionGraphic.Invalidate(); };
             simulationBar.SetupLoaded += (s, e) => ShowSimulator();
         }
 

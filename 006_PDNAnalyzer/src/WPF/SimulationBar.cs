@@ -23,9 +23,6 @@ namespace PDNAnalyzer.WPF
         /// <summary>Raised when a set-up has been loaded into the simulator.</summary>
         public event EventHandler SetupLoaded;
 
-        /// <summary>Raised on the panel's thread when a run has ended.</summary>
-        public event EventHandler RunEnded;
-
         public SimulationBar()
         {
             Height = 32;
@@ -95,7 +92,6 @@ namespace PDNAnalyzer.WPF
             if (e.Status == ProgressStatus.EndFailed || e.Status == ProgressStatus.EndSuccessfullly)
             {
                 SetRunning(false);
-                RunEnded?.Invoke(this, EventArgs.Empty);
             }
         }
     }
