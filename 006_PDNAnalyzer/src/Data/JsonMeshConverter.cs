@@ -298,7 +298,7 @@ namespace PDNAnalyzer.Data
         /// <summary>
         /// One mil is 10000 coords, rounded to nearest, e.g. 39.37 mil gives 393700.
         /// </summary>
-        static private int ConvertMilToCoord(double milValue)
+        static internal int ConvertMilToCoord(double milValue)
         {
             return (int)Math.Round(milValue * 10000.0);
         }

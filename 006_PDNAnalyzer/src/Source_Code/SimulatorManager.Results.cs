@@ -34,6 +34,12 @@ namespace PDNAnalyzer.Source_Code
         /// <summary>The board's view before the PDN view first changed it; null when unchanged.</summary>
         private Tuple<bool, Rectangle> savedView;
 
+        /// <summary>The loaded mesh's pieces; none before a mesh is loaded.</summary>
+        private IList<Child> MeshChildren
+        {
+            get { return meshResult == null || meshResult.Children == null ? new List<Child>() : meshResult.Children; }
+        }
+
         /// <summary>Net and designator names the export corrected, original to corrected, as the solver saw them.</summary>
         public Dictionary<string, string> CorrectTextMap { get; private set; } = new Dictionary<string, string>();
 
@@ -63,7 +69,7 @@ namespace PDNAnalyzer.Source_Code
                 return;
             }
 
-            IList<Child> children = meshResult == null || meshResult.Children == null ? new List<Child>() : meshResult.Children;
+            IList<Child> children = MeshChildren;
             resultNets.Clear();
             resultNets.AddRange(children.Select(c => c.Net).Where(n => !string.IsNullOrEmpty(n)).Distinct());
             resultLayers.Clear();
@@ -237,7 +243,7 @@ namespace PDNAnalyzer.Source_Code
             previousDensityUnit = currentDensityUnit;
             currentDensityUnit = unit;
 
-            List<Child> shown = meshResult == null || meshResult.Children == null ? new List<Child>() : meshResult.Children.Where(IsShown).ToList();
+            List<Child> shown = MeshChildren.Where(IsShown).ToList();
             double min, max;
             if (useManualScale)
             {
@@ -326,10 +332,10 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public void ZoomToNextCurrentDencity(double threshold)
         {
-            IList<Child> children = meshResult == null || meshResult.Children == null || isVoltageResult ? new List<Child>() : meshResult.Children;
+            IList<Child> children = isVoltageResult ? new List<Child>() : MeshChildren;
             meshSettings.CurrentDensityThreshold = JsonMeshConverter.Settings.GetJSONCurrentDensityValue(threshold, currentDensityUnit);
             int start = Math.Max(meshSettings.CurrentChildIndex, 0);
-            for (int k = 0; k <= children.Count; k++)
+            for (int k = 0; children.Count > 0 && k <= children.Count; k++)
             {
                 int i = (start + k) % children.Count;
                 if (!IsShown(children[i]))
@@ -345,10 +351,11 @@ namespace PDNAnalyzer.Source_Code
                         meshSettings.CurrentChildIndex = i;
                         meshSettings.CurrentMaxIndex = j;
                         const double HalfSizeMil = 50;
-                        int left = (int)Math.Round((children[i].Vertices[j][0] + meshSettings.XOffset - HalfSizeMil) * 10000);
-                        int bottom = (int)Math.Round((children[i].Vertices[j][1] + meshSettings.YOffset - HalfSizeMil) * 10000);
+                        int left = JsonMeshConverter.ConvertMilToCoord(children[i].Vertices[j][0] + meshSettings.XOffset - HalfSizeMil);
+                        int bottom = JsonMeshConverter.ConvertMilToCoord(children[i].Vertices[j][1] + meshSettings.YOffset - HalfSizeMil);
+                        int size = JsonMeshConverter.ConvertMilToCoord(2 * HalfSizeMil);
                         SaveView();
-                        Board.SetState_ViewArea(new Rectangle(left, bottom, (int)(2 * HalfSizeMil * 10000), (int)(2 * HalfSizeMil * 10000)));
+                        Board.SetState_ViewArea(new Rectangle(left, bottom, size, size));
                         return;
                     }
                 }
@@ -369,7 +376,7 @@ namespace PDNAnalyzer.Source_Code
             value = 0;
             layerIndex = i = j = -1;
             realNet = valueType = units = net = "";
-            IList<Child> children = meshResult == null || meshResult.Children == null ? new List<Child>() : meshResult.Children;
+            IList<Child> children = MeshChildren;
             double px = JsonMeshConverter.ConvertCoordToMil(x) - meshSettings.XOffset;
             double py = JsonMeshConverter.ConvertCoordToMil(y) - meshSettings.YOffset;
             for (i = 0; i < children.Count; i++)

@@ -34,14 +34,13 @@ namespace PDNAnalyzer.Source_Code
 
         public void GenerateSettingsFile(string fileName)
         {
-            string corrected(string name) => simulator.CorrectTextMap.TryGetValue(name, out var newName) ? newName : name;
             var settings = new
             {
                 OdbFile = simulator.OdbFile,
                 simulator.CsvFile,
                 simulator.MeshFile,
-                RefNet = corrected(simulator.RefNet.Name),
-                Nets = simulator.PowerNets.Concat(new[] { simulator.RefNet }).Select(n => corrected(n.Name)).ToList(),
+                RefNet = simulator.GetCorrectedString(simulator.RefNet.Name),
+                Nets = simulator.PowerNets.Concat(new[] { simulator.RefNet }).Select(n => simulator.GetCorrectedString(n.Name)).ToList(),
                 Components = BuildVirtualCompIds(),
             };
             File.WriteAllText(fileName, JsonConvert.SerializeObject(settings, Formatting.Indented));
