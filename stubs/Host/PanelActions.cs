@@ -87,7 +87,7 @@ namespace Host
             switch (step)
             {
                 case "--pick":
-                    PanelPresses.AnswerFileDialogs(new[] { string.Join(" ", value.Split('|').Select(f => "\"" + Path.GetFullPath(f) + "\"")) });
+                    PanelPresses.AnswerFileDialog(value.Split('|'));
                     break;
                 case "--click":
                     var button = controls.OfType<Button>().FirstOrDefault(b => b.Text == value);

@@ -15,7 +15,7 @@ namespace Host
 {
     public static class PanelPresses
     {
-        private static readonly Queue<string> answers = new Queue<string>();
+        private static readonly Queue<string[]> answers = new Queue<string[]>();
         private static readonly List<string> presses = new List<string>();
         private static System.Windows.Forms.Timer dialogTimer;
         private static Thread dialogThread;
@@ -56,17 +56,28 @@ namespace Host
             }
         }
 
-        /// <summary>Queues answers for the next file dialogs, which are watched for from now on.</summary>
+        /// <summary>Queues answers for the next file dialogs, one file each, which are watched for from now on.</summary>
         public static void AnswerFileDialogs(IEnumerable<string> paths)
+        {
+            foreach (var path in paths)
+            {
+                answers.Enqueue(new[] { System.IO.Path.GetFullPath(path) });
+            }
+
+            WatchFileDialogs();
+        }
+
+        /// <summary>Queues the files picked together in the next file dialog, which is watched for from now on.</summary>
+        public static void AnswerFileDialog(params string[] files)
+        {
+            answers.Enqueue(files.Select(System.IO.Path.GetFullPath).ToArray());
+            WatchFileDialogs();
+        }
+
+        private static void WatchFileDialogs()
         {
             // Mono's file dialog opens in the desktop folder and stops on a message box where it is missing.
             System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
-            foreach (var path in paths)
-            {
-                // A quoted list of several files is passed on as it is.
-                answers.Enqueue(path.StartsWith("\"") ? path : System.IO.Path.GetFullPath(path));
-            }
-
             // A form's timer ticks on the thread that made it, which must be the one whose dialogs show.
             if (dialogTimer == null || dialogThread != Thread.CurrentThread)
             {
@@ -93,7 +104,8 @@ namespace Host
                 return;
             }
 
-            var path = answers.Dequeue();
+            var files = answers.Dequeue();
+            var path = files.Length == 1 ? files[0] : string.Join(" ", files.Select(f => "\"" + f + "\""));
             Console.WriteLine("[file dialog] " + dialog.Text + ": " + path);
             PanelActions.All(dialog).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*")).Text = path;
             buttons.First(b => b.Text == "Open" || b.Text == "Save").PerformClick();

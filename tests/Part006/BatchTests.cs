@@ -84,7 +84,7 @@ namespace Tests.Part006
         /// <summary>Picks the set-ups in the file dialog that Import shows, as the user does.</summary>
         private void Import(params string[] names)
         {
-            Host.PanelPresses.AnswerFileDialogs(new[] { string.Join(" ", names.Select(n => "\"" + Setup(n) + "\"")) });
+            Host.PanelPresses.AnswerFileDialog(names.Select(Setup).ToArray());
             Click("Import");
         }
 
