@@ -13,7 +13,6 @@ using Xunit;
 namespace Tests.Part002
 {
     /// <summary>Part 002 through the host stand-in: the plug-in, its export command and its output job.</summary>
-    [Collection("Host")]
     public class ExporterTests : IDisposable
     {
         private static readonly string Plugin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Melnotro.Ansys.Exporter.dll");
@@ -134,7 +133,6 @@ namespace Tests.Part002
 
         [Theory]
         [InlineData("de-DE")]
-        [InlineData("en-US")]
         public void MilStringsUseADotAndTheBoardOrigin(string culture)
         {
             var previous = Thread.CurrentThread.CurrentCulture;

@@ -13,7 +13,6 @@ using Xunit;
 
 namespace Tests.Part003
 {
-    [Collection("Part003")]
     public class MechatronicTests
     {
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "part003", "Board");

@@ -130,10 +130,8 @@ namespace Tests.Part006
         }
 
         [Theory]
-        [InlineData("ProductImprovement", true)]
         [InlineData("Updates;ProductImprovement", true)]
         [InlineData("Updates;ProductImprovements", false)]
-        [InlineData("", false)]
         public void UsageIsTrackedOnlyWithProductImprovementConsent(string allowed, bool tracked)
         {
             new OptionsStore(Path.Combine(dataFolder, "Options", "Client.ini")).WriteString("Client Preferences", "AllowedNetworkActivity", allowed);

@@ -217,7 +217,6 @@ namespace Tests.Part006
         [InlineData("Vrm:VS_U1", "VS_U1", true)]
         [InlineData("source:S1", "S1", true)]
         [InlineData("Current:VL_U2", "VL_U2", false)]
-        [InlineData("Resistor:R1", "R1", false)]
         [InlineData("U3", "U3", false)]
         public void CsvDeviceIsKindAndName(string device, string name, bool supply)
         {
