@@ -32,9 +32,7 @@ namespace Tests.Part002
         /// <summary>A host with the board open and the plug-in loaded, as Host.exe starts.</summary>
         private Client StartHost(bool testMode)
         {
-            var client = new Client { TestMode = testMode };
-            GlobalVars.Client = client;
-            client.OpenBoard(board);
+            var client = Host.Program.StartClient(board, testMode);
             Host.Program.LoadPlugin(client, Plugin);
             return client;
         }
@@ -87,9 +85,7 @@ namespace Tests.Part002
         public void OutputJobWritesTheSameEdbBesideTheBoard()
         {
             var exported = Export().Skip(1);
-            GlobalVars.Client = new Client { TestMode = true };
-            ((Client)GlobalVars.Client).OpenBoard(board);
-            Assert.Equal(0, Host.Program.RunOutputJob(GlobalVars.Client, Plugin, ""));
+            Assert.Equal(0, Host.Program.RunOutputJob(Host.Program.StartClient(board, true), Plugin, ""));
             Assert.Equal(exported, File.ReadAllLines(Path.Combine(folder, "board.edb")).Skip(1));
         }
 

@@ -51,9 +51,8 @@ namespace Tests.Part006
 
         private void Open(string board)
         {
-            client = new Client { TestMode = true, DataFolder = Path.Combine(work, "data") };
-            GlobalVars.Client = client;
-            client.OpenBoard(board);
+            client = Host.Program.StartClient(board, true);
+            client.DataFolder = Path.Combine(work, "data");
             var assembly = typeof(PDNAnalyzerServerModule).Assembly.Location;
             Host.Program.LoadPlugin(client, assembly);
             view = (BatchProcessView)Host.PanelActions.OpenPanel(client, assembly, typeof(BatchProcessView).FullName + "=" + typeof(BatchProcessPanel).FullName);

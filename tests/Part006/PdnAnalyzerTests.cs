@@ -35,9 +35,8 @@ namespace Tests.Part006
         private ServerModule Start(string board = null)
         {
             client?.Quit();
-            client = new Client { TestMode = true, DataFolder = dataFolder };
-            GlobalVars.Client = client;
-            client.OpenBoard(board ?? Board);
+            client = Host.Program.StartClient(board ?? Board, true);
+            client.DataFolder = dataFolder;
             return (ServerModule)Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
         }
 

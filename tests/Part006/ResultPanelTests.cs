@@ -42,9 +42,8 @@ namespace Tests.Part006
 
         private SimulatorManager Start()
         {
-            client = new Client { TestMode = true, DataFolder = Path.Combine(folder, "host") };
-            GlobalVars.Client = client;
-            client.OpenBoard(File_("board.json"));
+            client = Host.Program.StartClient(File_("board.json"), true);
+            client.DataFolder = Path.Combine(folder, "host");
             Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
             client.RunCommand("RunPIDC", "");
             var simulator = Commands.MainPanelView.CurrentSimulator;

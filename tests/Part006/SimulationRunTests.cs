@@ -49,9 +49,8 @@ namespace Tests.Part006
         {
             // Progress comes to the panel's thread, as in the host.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            client = new Client { TestMode = true, DataFolder = Path_("host") };
-            GlobalVars.Client = client;
-            client.OpenBoard(Path_(board));
+            client = Host.Program.StartClient(Path_(board), true);
+            client.DataFolder = Path_("host");
             Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
             client.RunCommand("RunPIDC", "");
             var simulator = Commands.MainPanelView.CurrentSimulator;
