@@ -48,7 +48,6 @@ namespace PCB
         public class Via { public string Net, StartLayer, StopLayer; public double X, Y, Size, HoleSize; }
         public class Fill { public string Layer, Net; public double X, Y, Length, Width, Rotation; }
 
-        private static double Mil(int units) { return units / 10000.0; }
 
         public static OdbJob From(PcbBoard board)
         {
@@ -62,15 +61,15 @@ namespace PCB
                     : new string(l.Name.ToLowerInvariant().Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
                 names[l.V7Layer.ID] = name;
                 var type = l is PcbPlaneLayer ? "plane" : l is PcbElectricalLayer ? "signal" : "dielectric";
-                job.Matrix.Add(new Layer { Name = l.Name, OdbName = name, Type = type, Net = (l as PcbPlaneLayer)?.NetName, Thickness = Mil(l.Thickness), Z = z });
-                z += Mil(l.Thickness);
+                job.Matrix.Add(new Layer { Name = l.Name, OdbName = name, Type = type, Net = (l as PcbPlaneLayer)?.NetName, Thickness = PcbBoard.ToMil(l.Thickness), Z = z });
+                z += PcbBoard.ToMil(l.Thickness);
             }
 
             Func<TV6_Layer, string> layerOf = l => names.TryGetValue((uint)l, out var n) ? n : PcbLayerStack.DefaultName(new V7_Layer(l));
             Func<PcbPad, Pad> pad = p => new Pad
             {
-                Name = p.Name, Net = p.Net?.Name, Layer = layerOf(p.Layer), X = Mil(p.X), Y = Mil(p.Y),
-                XSize = Mil(p.Default.XSize), YSize = Mil(p.Default.YSize), HoleSize = Mil(p.HoleSize),
+                Name = p.Name, Net = p.Net?.Name, Layer = layerOf(p.Layer), X = PcbBoard.ToMil(p.X), Y = PcbBoard.ToMil(p.Y),
+                XSize = PcbBoard.ToMil(p.Default.XSize), YSize = PcbBoard.ToMil(p.Default.YSize), HoleSize = PcbBoard.ToMil(p.HoleSize),
             };
             foreach (var o in board.Objects)
             {
@@ -80,7 +79,7 @@ namespace PCB
                         job.Nets.Add(n.Name);
                         break;
                     case PcbComponent c:
-                        var component = new Component { Designator = c.Name.Text, Comment = c.Comment.Text, Layer = layerOf(c.Layer), X = Mil(c.X), Y = Mil(c.Y) };
+                        var component = new Component { Designator = c.Name.Text, Comment = c.Comment.Text, Layer = layerOf(c.Layer), X = PcbBoard.ToMil(c.X), Y = PcbBoard.ToMil(c.Y) };
                         component.Pads.AddRange(c.Members.OfType<PcbPad>().Select(pad));
                         job.Components.Add(component);
                         break;
@@ -90,28 +89,28 @@ namespace PCB
                     case PcbTrack t:
                         job.Tracks.Add(new Track
                         {
-                            Layer = layerOf(t.Layer), Net = t.Net?.Name, X1 = Mil(t.X1), Y1 = Mil(t.Y1), X2 = Mil(t.X2), Y2 = Mil(t.Y2), Width = Mil(t.Width),
-                            Length = Mil((int)Math.Sqrt(Math.Pow(t.X2 - t.X1, 2) + Math.Pow(t.Y2 - t.Y1, 2))),
+                            Layer = layerOf(t.Layer), Net = t.Net?.Name, X1 = PcbBoard.ToMil(t.X1), Y1 = PcbBoard.ToMil(t.Y1), X2 = PcbBoard.ToMil(t.X2), Y2 = PcbBoard.ToMil(t.Y2), Width = PcbBoard.ToMil(t.Width),
+                            Length = PcbBoard.ToMil((int)Math.Sqrt(Math.Pow(t.X2 - t.X1, 2) + Math.Pow(t.Y2 - t.Y1, 2))),
                         });
                         break;
                     case PcbArc a:
                         var sweep = ((a.EndAngle - a.StartAngle) % 360 + 360) % 360;
                         job.Arcs.Add(new Track
                         {
-                            Layer = layerOf(a.Layer), Net = a.Net?.Name, X1 = Mil(a.GetState_StartX()), Y1 = Mil(a.GetState_StartY()),
-                            X2 = Mil(a.GetState_EndX()), Y2 = Mil(a.GetState_EndY()), Width = Mil(a.Width), Length = Mil(a.Radius) * sweep * Math.PI / 180,
+                            Layer = layerOf(a.Layer), Net = a.Net?.Name, X1 = PcbBoard.ToMil(a.GetState_StartX()), Y1 = PcbBoard.ToMil(a.GetState_StartY()),
+                            X2 = PcbBoard.ToMil(a.GetState_EndX()), Y2 = PcbBoard.ToMil(a.GetState_EndY()), Width = PcbBoard.ToMil(a.Width), Length = PcbBoard.ToMil(a.Radius) * sweep * Math.PI / 180,
                         });
                         break;
                     case PcbVia v:
                         job.Vias.Add(new Via
                         {
-                            Net = v.Net?.Name, X = Mil(v.X), Y = Mil(v.Y), Size = Mil(v.Size), HoleSize = Mil(v.HoleSize),
+                            Net = v.Net?.Name, X = PcbBoard.ToMil(v.X), Y = PcbBoard.ToMil(v.Y), Size = PcbBoard.ToMil(v.Size), HoleSize = PcbBoard.ToMil(v.HoleSize),
                             StartLayer = layerOf(((PcbLayerObject)v.StartLayer())?.V6Layer ?? TV6_Layer.eTopLayer),
                             StopLayer = layerOf(((PcbLayerObject)v.StopLayer())?.V6Layer ?? TV6_Layer.eBottomLayer),
                         });
                         break;
                     case PcbFill f:
-                        job.Fills.Add(new Fill { Layer = layerOf(f.Layer), Net = f.Net?.Name, X = Mil(f.X), Y = Mil(f.Y), Length = Mil(f.Length), Width = Mil(f.Width), Rotation = f.Rotation });
+                        job.Fills.Add(new Fill { Layer = layerOf(f.Layer), Net = f.Net?.Name, X = PcbBoard.ToMil(f.X), Y = PcbBoard.ToMil(f.Y), Length = PcbBoard.ToMil(f.Length), Width = PcbBoard.ToMil(f.Width), Rotation = f.Rotation });
                         break;
                 }
             }

@@ -122,6 +122,8 @@ namespace PCB
 
         public static int ToUnits(double mil) { return (int)Math.Round(mil * 10000); }
 
+        public static double ToMil(int units) { return units / 10000.0; }
+
         /// <summary>Reads a board file (BoardFile's shape); an unknown layer or net name is an error.</summary>
         public static PcbBoard Load(string path)
         {

@@ -105,8 +105,7 @@ namespace PCB
     {
         public static PcbPoint OnCircle(double cx, double cy, double radius, double angle)
         {
-            var a = angle * Math.PI / 180;
-            return new PcbPoint((int)Math.Round(cx + radius * Math.Cos(a)), (int)Math.Round(cy + radius * Math.Sin(a)));
+            return Place(radius, 0, cx, cy, angle);
         }
 
         private static PcbPoint Place(double x, double y, double cx, double cy, double angle)

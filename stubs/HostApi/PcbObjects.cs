@@ -462,7 +462,7 @@ namespace PCB
         {
             var layers = Board?.Stack.Layers;
             var at = layers?.FindIndex(l => l.V7Layer.Equals(layer)) ?? -1;
-            int start = layers?.FindIndex(l => l.Name == StartLayerName) ?? -1, stop = layers?.FindIndex(l => l.Name == StopLayerName) ?? -1;
+            int start = layers?.IndexOf(ByName(StartLayerName)) ?? -1, stop = layers?.IndexOf(ByName(StopLayerName)) ?? -1;
             return at >= 0 && at >= Math.Min(start, stop) && at <= Math.Max(start, stop) && new V7_Layer(layer).IsElectricalLayer() ? Size : 0;
         }
 

@@ -59,7 +59,7 @@ namespace PCB
         public void SetState_ViewArea(Rectangle area)
         {
             viewArea = area;
-            Console.WriteLine("[view] zoomed to ({0}, {1}) - ({2}, {3}) mil", area.Left / 10000.0, area.Top / 10000.0, area.Right / 10000.0, area.Bottom / 10000.0);
+            Console.WriteLine("[view] zoomed to ({0}, {1}) - ({2}, {3}) mil", PcbBoard.ToMil(area.Left), PcbBoard.ToMil(area.Top), PcbBoard.ToMil(area.Right), PcbBoard.ToMil(area.Bottom));
         }
     }
 }
