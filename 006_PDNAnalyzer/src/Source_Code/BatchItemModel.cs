@@ -67,7 +67,7 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public bool IsValidSimulator(ref string message)
         {
-            if (Simulator.SourceCompModels.Count == 0 || Simulator.LoadCompModels.Count == 0)
+            if (!Simulator.HasSourceAndLoad())
             {
                 message = ConfigFileName + " sets no source or no load.";
                 return false;

@@ -329,10 +329,16 @@ namespace PDNAnalyzer.Source_Code
                 runError = e.Message;
             }
 
-            if (SourceCompModels.Count == 0 || LoadCompModels.Count == 0)
+            if (!HasSourceAndLoad())
             {
                 runError = "The set-up has no source or no load.";
             }
+        }
+
+        /// <summary>A set-up runs only with a source and a load.</summary>
+        public bool HasSourceAndLoad()
+        {
+            return SourceCompModels.Count > 0 && LoadCompModels.Count > 0;
         }
 
         private List<VirtualComponentTemplate> VirtualComponentTemplates()
