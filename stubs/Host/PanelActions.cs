@@ -10,6 +10,7 @@
 //          --open-doc <board>          (opens it as the current document: notification 3)
 //          --close-doc <board>         (closes it: notification 19)
 //          --print <panel caption>     (prints another panel)
+//          --press <panel caption>:<button text>   (clicks it on another panel and waits while it is disabled)
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -51,7 +52,7 @@ namespace Host
                     return true;
                 }
 
-                Print(args[i] == "--print" ? client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == args[i + 1]) : view);
+                Print(args[i] == "--print" || args[i] == "--press" ? client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == args[i + 1].Split(':')[0]) : view);
             }
 
             Session.Finish(client, testMode);
@@ -134,6 +135,16 @@ namespace Host
                     Notify(client, view, 19, document);
                     break;
                 case "--print":
+                    break;
+                case "--press":
+                    var target = value.Split(':');
+                    var pressed = All(client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == target[0]).Frm).OfType<Button>().First(b => b.Text == target[1]);
+                    pressed.PerformClick();
+                    while (!pressed.Enabled)
+                    {
+                        Pump(50);
+                    }
+
                     break;
                 default:
                     Console.Error.WriteLine("unknown step " + step);

@@ -202,6 +202,11 @@ namespace PCB
                 board.Add(region, r.Net, r.Layer);
             }
 
+            for (var i = 0; i < board.Objects.Count; i++)
+            {
+                board.Objects[i].UniqueId = PcbPrimitive.NewUniqueId(PcbPrimitive.FileIds + i);
+            }
+
             return board;
         }
 

@@ -210,12 +210,17 @@ namespace PCB
         public PcbComponent Component { get; set; }
         public PcbNet Net { get; set; }
         public TV6_Layer Layer { get; set; } = TV6_Layer.eTopLayer;
-        public string UniqueId { get; set; } = NewUniqueId();
+        public string UniqueId { get; set; } = NewUniqueId(++lastId);
 
-        /// <summary>Eight capital letters, new for each object.</summary>
-        public static string NewUniqueId()
+        /// <summary>
+        /// Where the ids of a board file's objects start: they count on from here in file order, so
+        /// every copy of a file has the same ids, as a saved document keeps its objects' ids.
+        /// </summary>
+        public const long FileIds = 25L * 26 * 26 * 26 * 26 * 26 * 26 * 26;
+
+        /// <summary>Eight capital letters for the number: new objects count up from 1.</summary>
+        public static string NewUniqueId(long n)
         {
-            var n = ++lastId;
             var chars = new char[8];
             for (var i = 7; i >= 0; i--, n /= 26)
             {
@@ -242,7 +247,7 @@ namespace PCB
         {
             var copy = (PcbPrimitive)MemberwiseClone();
             copy.Component = null;
-            copy.UniqueId = NewUniqueId();
+            copy.UniqueId = NewUniqueId(++lastId);
             return copy;
         }
 

@@ -285,10 +285,11 @@ namespace PdnSolver
             return 0;
         }
 
-        /// <summary>The real pad that a virtual component's pad copies: the pad of the same net under it.</summary>
+        /// <summary>The real pad that a virtual component's pad copies: the nearest pad of the same net under it.</summary>
         private static string PinName(Dictionary<Board.Pad, string> owner, Board.Pad pad, HashSet<string> virtualNames)
         {
-            var real = owner.Keys.FirstOrDefault(p => !virtualNames.Contains(owner[p]) && p.Net == pad.Net && Math.Abs(p.X - pad.X) <= p.XSize / 2 + 1e-3 && Math.Abs(p.Y - pad.Y) <= p.YSize / 2 + 1e-3);
+            var real = owner.Keys.Where(p => !virtualNames.Contains(owner[p]) && p.Net == pad.Net && Math.Abs(p.X - pad.X) <= p.XSize / 2 + 1e-3 && Math.Abs(p.Y - pad.Y) <= p.YSize / 2 + 1e-3)
+                .OrderBy(p => Math.Abs(p.X - pad.X) + Math.Abs(p.Y - pad.Y)).FirstOrDefault();
             return real != null ? owner[real] + "-" + real.Name : owner[pad] + "-" + pad.Name;
         }
 

@@ -232,6 +232,20 @@ namespace Tests.Part006
             Assert.True(resultPanel.Visible);
             var nets = Host.PanelActions.All(resultPanel).OfType<ListView>().Select(l => l.Items.Cast<ListViewItem>().Select(i => i.Text)).ToList();
             Assert.Contains(nets, l => l.SequenceEqual(new[] { "VIN", "VOUT", "GND" }));
+
+            // A run from the main panel is no batch run: its results are shown on the board.
+            var board = (PCB.PcbBoard)Item("light").Simulator.Board;
+            Host.PanelActions.All(resultPanel).OfType<Button>().Single(b => b.Text == "Clear").PerformClick();
+            Assert.Empty(board.Meshes);
+            var run = Host.PanelActions.All(Commands.MainPanelView.Frm).OfType<Button>().Single(b => b.Text == "Run");
+            run.PerformClick();
+            var watch = Stopwatch.StartNew();
+            while (!run.Enabled && watch.Elapsed.TotalSeconds < 60)
+            {
+                Host.PanelActions.Pump(20);
+            }
+
+            Assert.NotEmpty(board.Meshes);
         }
 
         [Fact]

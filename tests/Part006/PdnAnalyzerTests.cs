@@ -112,6 +112,8 @@ namespace Tests.Part006
 
             client.SendNotification(new DocumentNotification(3, client.OpenDocument("PCB", other)));
             Assert.Equal(other, Commands.MainPanelView.CurrentSimulator.Board.GetState_FileName());
+            var resultPanel = ((ServerPanelView)client.GetServerViewFromName("PDNResultPanel")).Frm;
+            Assert.Same(Commands.MainPanelView.CurrentSimulator, typeof(ResultPanel).GetField("simulator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(resultPanel));
 
             var error = new StringWriter();
             var stderr = Console.Error;

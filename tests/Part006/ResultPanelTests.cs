@@ -26,9 +26,12 @@ namespace Tests.Part006
         public ResultPanelTests()
         {
             Directory.CreateDirectory(folder);
-            foreach (var file in Directory.GetFiles(Data))
+            // With the board's working folder, whose cache holds the names its export corrected.
+            foreach (var file in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
             {
-                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+                var copy = Path.Combine(folder, file.Substring(Data.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
             }
         }
 
@@ -46,9 +49,7 @@ namespace Tests.Part006
             client.DataFolder = Path.Combine(folder, "host");
             Host.Program.LoadPlugin(client, typeof(PDNAnalyzerServerModule).Assembly.Location);
             client.RunCommand("RunPIDC", "");
-            var simulator = Commands.MainPanelView.CurrentSimulator;
-            typeof(SimulatorManager).GetProperty("CorrectTextMap").SetValue(simulator, new Dictionary<string, string> { { "V OUT", "V_OUTn2" } });
-            return simulator;
+            return Commands.MainPanelView.CurrentSimulator;
         }
 
         private static T Field<T>(object target, string name)
@@ -90,7 +91,8 @@ namespace Tests.Part006
             var max = Field<UITest.RealNumberTextBox>(panel, "maxTextBox");
             Func<string, Button> button = name => Field<Button>(panel, name);
 
-            // A loaded mesh lists its nets (original names) and layers (board names), all checked.
+            // A loaded mesh lists its nets (original names, as the working folder's cache maps them) and
+            // layers (board names), all checked.
             simulator.LoadMeshFromFile(File_("mesh.json"), true);
             Assert.Equal(new[] { "VIN", "V OUT", "GND" }, nets.Items.Cast<ListViewItem>().Select(i => i.Text));
             Assert.Equal(new[] { "Top Layer", "Inner Plane" }, layers.Items.Cast<ListViewItem>().Select(i => i.Text));

@@ -301,16 +301,25 @@ namespace Tests.Part006
             Assert.Equal(pads.Select(p => p.UniqueId + (pads.IndexOf(p) + 1)), pads.Select(p => p.Name));
             Assert.Equal(pads.Select(p => p.Name), pads.Select(p => pins[p.UniqueId]));
 
-            // A run exports those names and gives them to the solver.
-            File.WriteAllText(Path_("spaces.json"), File.ReadAllText(Path_("board.json")).Replace("\"VIN\"", "\"V IN\""));
-            File.WriteAllText(Path_("spaces.pidc_config"), File.ReadAllText(Path_("setup.pidc_config")).Replace("\"VIN\"", "\"V IN\""));
+            // A run exports those names and gives them to the solver: the source J 1 and a second pin 1 of the load U1.
+            var u1Ground = "{ \"name\": \"2\", \"net\": \"GND\", \"x\": 1000";
+            File.WriteAllText(Path_("spaces.json"), File.ReadAllText(Path_("board.json")).Replace("\"VIN\"", "\"V IN\"").Replace("\"J1\"", "\"J 1\"")
+                .Replace(u1Ground, "{ \"name\": \"1\", \"net\": \"VOUT\", \"x\": 1000, \"y\": 120, \"xSize\": 60 }, " + u1Ground));
+            File.WriteAllText(Path_("spaces.pidc_config"), File.ReadAllText(Path_("setup.pidc_config")).Replace("\"VIN\"", "\"V IN\"").Replace("\"J1\"", "\"J 1\""));
             var simulator = Start("spaces.json");
             Assert.True(simulator.LoadFromTemplate(Path_("spaces.pidc_config")));
             simulator.Run(true);
-            Assert.Equal(ProgressStatus.EndSuccessfullly, progress.Last().Status);
+            Assert.Equal((ProgressStatus.EndSuccessfullly, "Pass"), (progress.Last().Status, progress.Last().Message));
             var corrected = File.ReadAllText(Path.Combine(simulator.GetWorkingDirectory(), "SolverSettings.json")).Split('"').Single(s => s.StartsWith("V_IN"));
             Assert.Contains("\"" + corrected + "\"", File.ReadAllText(Path.Combine(simulator.GetWorkingDirectory(), "ODB", "spaces.odb.json")));
             Assert.Equal("V IN", simulator.GetOriginalString(corrected));
+
+            // The result rows name the corrected source and pins, which the name maps lead back to J 1 and U1's two pins 1.
+            var source = CsvRow(simulator, "Source:" + simulator.GetCorrectedString("VS_J 1"));
+            Assert.Equal(("J 1", "J 1"), (simulator.GetOriginalString(source[1].Split('-')[0]), simulator.GetOriginalString(source[2].Split('-')[0])));
+            var load = File.ReadAllLines(simulator.CsvFile).SkipWhile(l => !l.StartsWith("Current:VL_U1")).Take(2).Select(l => l.Split(',')[1]);
+            Assert.Equal(simulator.LoadCompModels[0].SelectedPowerPins.Select(p => "U1-" + simulator.IDNameMap[p.UniqueID]), load);
+            Assert.True(simulator.SourceCompModels[0].ResultData.Inited);
         }
 
         [Fact]

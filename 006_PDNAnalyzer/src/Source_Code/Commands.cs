@@ -14,7 +14,7 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public static CstPIDCServerPanelView MainPanelView { get; set; }
 
-        private const string ResultPanelName = "PDNResultPanel";
+        internal const string ResultPanelName = "PDNResultPanel";
         private const string ResultPanelCaption = "PDN Analyzer Result";
 
         /// <summary>

@@ -41,8 +41,9 @@ namespace PDNAnalyzer.Source_Code
         }
 
         /// <summary>
-        /// Shows a PCB document's board; a given simulator becomes that board's simulator. Other
-        /// kinds, the scratch board and a board that cannot be loaded leave the panel as it was.
+        /// Shows a PCB document's board and binds the result panel, when there is one, to its simulator;
+        /// a given simulator becomes that board's simulator. Other kinds, the scratch board and a board
+        /// that cannot be loaded leave the panels as they were.
         /// </summary>
         internal void SetState_FromServerDocument(IServerDocument serverDocument, SimulatorManager simulator)
         {
@@ -70,6 +71,7 @@ namespace PDNAnalyzer.Source_Code
 
             CurrentSimulator = simulator;
             mainUI.SetState_FromServerDocument(serverDocument, simulator);
+            (GlobalVars.Client.GetServerViewFromName(Commands.ResultPanelName) as ResultPanelView)?.SetSimulator(simulator);
         }
 
         /// <summary>

@@ -59,6 +59,7 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public void LoadMeshFromFile(string meshFile, bool isVoltage)
         {
+            LoadNameMaps();
             try
             {
                 meshResult = JsonResult.LoadFromFile(meshFile);
@@ -86,11 +87,12 @@ namespace PDNAnalyzer.Source_Code
         /// </summary>
         public void LoadCSVFile(string csvFile)
         {
+            LoadNameMaps();
             var csvResult = new CsvResult();
             csvResult.LoadFromFile(csvFile);
             foreach (CompPinModel model in SourceCompModels.Concat(LoadCompModels))
             {
-                string name = model.VirtualCompName;
+                string name = GetCorrectedString(model.VirtualCompName);
                 VoltCurrentItem item = csvResult.VoltCurrentResults.FirstOrDefault(i => i.GetCompName().Equals(name, StringComparison.OrdinalIgnoreCase));
                 if (item == null)
                 {

@@ -260,6 +260,14 @@ namespace PDNAnalyzer.Source_Code
             return File.Exists(CacheFile) ? ODBCache.LoadFromFile(CacheFile) : null;
         }
 
+        /// <summary>The names the working folder's last export corrected, for its results read without a run.</summary>
+        private void LoadNameMaps()
+        {
+            var cache = GetCurrentODBCache() ?? new ODBCache();
+            CorrectTextMap = cache.CorrectTextMap;
+            IDNameMap = cache.IDNameMap;
+        }
+
         #endregion
 
         #region Run
@@ -387,10 +395,11 @@ namespace PDNAnalyzer.Source_Code
                 File.Copy(boardFile, scratch, true);
                 try
                 {
+                    // The virtual components find their pins by the board's names, so the names are corrected after them.
                     var copy = PCB.IPCB_ServerInterfaceHelper.LoadPCBBoardByPath(PCB.GlobalVars.PCBServer, scratch);
+                    ADManager.GenerateVirtualCompnentsInBoard(copy, new Dictionary<PCB.IPCB_Pad, int>(), SolverModels(), new List<PCB.IPCB_Component>());
                     CorrectTextMap = ADManager.CorrectInvalidCharsInBoard(copy);
                     IDNameMap = ADManager.CorrectDuplicatePinNumberInBoard(copy);
-                    ADManager.GenerateVirtualCompnentsInBoard(copy, new Dictionary<PCB.IPCB_Pad, int>(), SolverModels(), new List<PCB.IPCB_Component>());
                     OdbFile = Path.Combine(GetWorkingDirectory(), "ODB", Path.GetFileNameWithoutExtension(boardFile) + ".odb.json");
                     PCB.GlobalVars.PCBServer.ExportODB(copy, OdbFile);
                 }

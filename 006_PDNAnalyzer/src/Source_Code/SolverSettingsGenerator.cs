@@ -24,7 +24,7 @@ namespace PDNAnalyzer.Source_Code
             return simulator.SolverModels().Select((m, i) => new VirtualCompId
             {
                 Id = i + 1,
-                Name = m.VirtualCompName,
+                Name = simulator.GetCorrectedString(m.VirtualCompName),
                 Type = m is Data.PassiveModel ? VirtualCompIdType.Resistor
                     : simulator.SourceCompModels.Contains(m) ? VirtualCompIdType.Source : VirtualCompIdType.Current,
                 Value = m is Data.PassiveModel ? m.GetPassiveValue() : simulator.SourceCompModels.Contains(m) ? m.Voltage : m.Current,

@@ -39,6 +39,8 @@ namespace PDNAnalyzer.WPF
             runButton.Click += (s, e) =>
             {
                 SetRunning(true);
+                // The simulator may come from the batch panel's View Result; this run is not the batch's.
+                simulator.RunInBatch = false;
                 simulator.Run(false);
                 SetRunning(simulator.IsRunningSimulation);
             };
