@@ -2,7 +2,7 @@
 // state, sending a notification, idle time, and the preferences dialog with a module's options page.
 //   Host.exe [--test-mode] <plug-in> <board.json> [<command> [parameters]]
 //            [--state <command>] [--notify <type>:<code>] [--idle] [--options-page <name>] ...
-// The command, when given, runs first; the flags then act in their order.
+// The command, when given and enabled, runs first; the flags then act in their order, then the client quits.
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -36,6 +36,11 @@ namespace Host
             Console.WriteLine("loaded " + module.GetType().FullName);
             if (first > 2)
             {
+                if (!Session.BeforeCommand(client, args[2], first > 3 ? args[3] : ""))
+                {
+                    return true;
+                }
+
                 if (!client.RunCommand(args[2], first > 3 ? args[3] : ""))
                 {
                     Console.Error.WriteLine("no module registered the command " + args[2]);
@@ -81,6 +86,7 @@ namespace Host
                 }
             }
 
+            Session.Finish(client, testMode);
             exitCode = 0;
             return true;
         }

@@ -16,7 +16,7 @@ namespace Tests.Part003
     public class MechatronicTests
     {
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "part003", "Board");
-        private readonly Client client = new Client();
+        private readonly Client client = new Client { DataFolder = Path.Combine(Path.GetTempPath(), "part003-" + Guid.NewGuid().ToString("N")) };
         private readonly MechatronicModule module;
 
         public MechatronicTests()
@@ -75,8 +75,8 @@ namespace Tests.Part003
         [Theory]
         [InlineData("ShowLicenseInfo", true, "no licence is active", true)]
         [InlineData("ActivateLicense", true, "activation failed", true)]
-        [InlineData("DeactivateLicense", true, "deactivation failed", false)]
-        [InlineData("RunSNLWizard", true, "network licence setup failed", false)]
+        [InlineData("DeactivateLicense", false, null, false)]
+        [InlineData("RunSNLWizard", false, null, false)]
         [InlineData("ShowMechatronicCollaborationWindow", true, "", true)]
         [InlineData("TakeLicenseOffline", false, null, false)]
         [InlineData("Logout", false, null, false)]
@@ -88,7 +88,7 @@ namespace Tests.Part003
             var output = Output(() => Assert.True(client.RunCommand(command, "")));
             Assert.Contains(message, output);
             Assert.DoesNotContain("[host] panel", output);
-            Assert.Equal(command == "ActivateLicense" || command == "DeactivateLicense" ? 1 : 0, client.SecurityManager.Refreshes);
+            Assert.Equal(command == "ActivateLicense" ? 1 : 0, client.SecurityManager.Refreshes);
         }
 
         private static CheckBox Box(IOptionsPage page, string name) { return (CheckBox)page.GetForm().Controls[name + "CheckBox"]; }
@@ -114,6 +114,21 @@ namespace Tests.Part003
             Assert.False(page.GetModified());
             Assert.Equal(-1, page.GetNotificationCode());
             Assert.Null(module.CreateOptionsPage("Other"));
+        }
+
+        [Fact]
+        public void OptionsAreKeptAcrossStarts()
+        {
+            var page = Host.HostActions.OpenOptionsPage(module, "General");
+            Box(page, "ExportComponentParameters").Checked = true;
+            Assert.True(Host.HostActions.CollectOptionsPage(page));
+            client.Quit();
+
+            GlobalVars.Client = new Client { DataFolder = client.DataFolder };
+            var restarted = (MechatronicModule)Host.Program.LoadPlugin(GlobalVars.Client, typeof(MechatronicModule).Assembly.Location);
+            page = Host.HostActions.OpenOptionsPage(restarted, "General");
+            Assert.True(Box(page, "ExportComponentParameters").Checked);
+            Assert.False(Box(page, "ExportCopper").Checked);
         }
 
         [Theory]

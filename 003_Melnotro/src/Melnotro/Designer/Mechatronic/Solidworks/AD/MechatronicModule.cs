@@ -19,6 +19,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
         const int SWLicensingADProductId = 169;
         const int SWLicensingADItemId = 169;
         const string ServerName = "MechatronicSW";
+        const string SettingsSection = "General";
         private bool noPortal = false;
 
 
@@ -51,7 +52,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             // Runs after composition because it resolves the policy through the composition
             // service field.
             SetDesignChangesPolicies();
-
+            LoadSettings();
         }
 
         /// <summary>
@@ -227,6 +228,28 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
                 "Cannot apply component type shape change originated from MCAD side.");
         }
 
+        /// <summary>
+        /// The export settings are kept in the host's options store under the server name: read
+        /// when the module starts, written when the host quits.
+        /// </summary>
+        private void LoadSettings()
+        {
+            var settings = _componentCompositionService.Resolve<IPlatformSettingsService>();
+            var reader = DXP.Utils.ServerOptionsReader(ServerName);
+            settings.ExportComponentParameters = reader.ReadInteger(SettingsSection, "ExportComponentParameters", 0) != 0;
+            settings.ExportCopper = reader.ReadInteger(SettingsSection, "ExportCopper", 0) != 0;
+            settings.ExportTopAndBottomCopperOnly = reader.ReadInteger(SettingsSection, "ExportTopAndBottomCopperOnly", 0) != 0;
+        }
+
+        private void SaveSettings()
+        {
+            var settings = _componentCompositionService.Resolve<IPlatformSettingsService>();
+            var writer = DXP.Utils.ServerOptionsWriter(ServerName);
+            writer.WriteInteger(SettingsSection, "ExportComponentParameters", settings.ExportComponentParameters ? 1 : 0);
+            writer.WriteInteger(SettingsSection, "ExportCopper", settings.ExportCopper ? 1 : 0);
+            writer.WriteInteger(SettingsSection, "ExportTopAndBottomCopperOnly", settings.ExportTopAndBottomCopperOnly ? 1 : 0);
+        }
+
         private void ShowMechatronicCollaborationWindow(IServerDocumentView view, ref string parameters)
         {
             _adUiService.ShowCollaborationUi();
@@ -378,12 +401,15 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
         /// <summary>
         /// Document notifications update the project's current document; view code 7 checks the
         /// licence in when online mode is off, then terminates the licence service; portal
-        /// notifications record whether code 1 was sent.
+        /// notifications record whether code 1 was sent. When the host quits, the export settings are
+        /// saved.
         /// </summary>
         protected override void ReceiveNotificationImpl(INotification notification)
         {
             if (notification == null)
                 return;
+            if (GlobalVars.Client.IsQuitting())
+                SaveSettings();
             base.ReceiveNotificationImpl(notification);
             IDataForDocumentNotification data = null;
             IServerDocument serverDocument = null;
