@@ -38,6 +38,7 @@ namespace Host
             {
                 if (!Session.BeforeCommand(client, args[2], first > 3 ? args[3] : ""))
                 {
+                    exitCode = 1;
                     return true;
                 }
 
