@@ -2,7 +2,7 @@
 // written out plainly as one JSON file (OdbJob below, lengths in mils) with its layer matrix (ODB
 // layer names: the outer signal layers "top" and "bottom", the others their lower-case names with
 // '_' for anything not a letter or digit), components with their pads, free pads, tracks, arcs,
-// vias and fills. Polygons and regions are not written.
+// vias, fills and polygons (their outlines, arc edges flattened). Regions are not written.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +38,7 @@ namespace PCB
         public List<Track> Arcs { get; } = new List<Track>();
         public List<Via> Vias { get; } = new List<Via>();
         public List<Fill> Fills { get; } = new List<Fill>();
+        public List<Polygon> Polygons { get; } = new List<Polygon>();
 
         /// <summary>A copper or dielectric layer, top to bottom; Z is the depth of its top below the board's top; a plane has its Net.</summary>
         public class Layer { public string Name, OdbName, Type, Net; public double Thickness, Z; }
@@ -47,6 +48,8 @@ namespace PCB
         public class Track { public string Layer, Net; public double X1, Y1, X2, Y2, Width, Length; }
         public class Via { public string Net, StartLayer, StopLayer; public double X, Y, Size, HoleSize; }
         public class Fill { public string Layer, Net; public double X, Y, Length, Width, Rotation; }
+        /// <summary>A polygon's outline points, [x, y] each.</summary>
+        public class Polygon { public string Layer, Net; public List<double[]> Points; }
 
 
         public static OdbJob From(PcbBoard board)
@@ -111,6 +114,9 @@ namespace PCB
                         break;
                     case PcbFill f:
                         job.Fills.Add(new Fill { Layer = layerOf(f.Layer), Net = f.Net?.Name, X = PcbBoard.ToMil(f.X), Y = PcbBoard.ToMil(f.Y), Length = PcbBoard.ToMil(f.Length), Width = PcbBoard.ToMil(f.Width), Rotation = f.Rotation });
+                        break;
+                    case PcbPolygon g:
+                        job.Polygons.Add(new Polygon { Layer = layerOf(g.Layer), Net = g.Net?.Name, Points = PcbGeometry.Outline(g.Segments).Points.Select(q => new[] { PcbBoard.ToMil(q.X), PcbBoard.ToMil(q.Y) }).ToList() });
                         break;
                 }
             }

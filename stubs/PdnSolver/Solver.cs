@@ -2,13 +2,16 @@
 // (melnotro_plugin_AMD64): a DC solver by Ohm's law. Usage: melnotro_plugin_AMD64.exe <settings.json>
 //
 // Reads the settings the plug-in wrote (Settings below) and the board the host exported (OdbFile:
-// layer matrix, pads, tracks, arcs, vias, in mils). Each net's copper is a network: pads, track ends
-// and vias that touch are one node, a track is a resistor L/(sigma*w*t), a plane joins all of its
-// net's pads and vias. Each virtual component of the settings (found on the exported board by its
-// name; its first PowerPins pads are its power side, the rest its reference side) ties its pads
-// through PinResistance to two inner nodes: a Source holds Value volts between them (series
-// resistance SourceResistance), a Current load draws Value amperes, a Resistor is Value ohms. The
-// first source's reference side is 0 V. Then it writes:
+// layer matrix, pads, tracks, arcs, vias, fills, polygons, in mils). Each net's copper is a network:
+// pads, track ends and vias that touch are one node; a track is a resistor L/(sigma*w*t), split into
+// resistors of the lengths on each side where a pad, a via or another track's end lies on it along its
+// length (an arc only at its ends); a fill or a polygon joins its net's pads, vias and track ends on its
+// layer whose centres lie within its outline, a plane all of its net's on its layer. Each virtual
+// component of the settings (found on the exported board by its name; its first PowerPins pads are
+// its power side, the rest its reference side) ties its pads through PinResistance to two inner
+// nodes: a Source holds Value volts between them (series resistance SourceResistance), a Current load
+// draws Value amperes, a Resistor is Value ohms. The first source's reference side is 0 V. Then it
+// writes:
 // - CsvFile: two header lines, then per source and load one row per power pin (the device, as
 //   "<Type>:<Name>", only on the first): device, power pin, ground pin, voltage between them, drop on
 //   power (a load: from the source's power pins; a source: across its pin), drop on ground (likewise),
@@ -45,11 +48,15 @@ namespace PdnSolver
         public List<Pad> Pads = new List<Pad>();
         public List<Track> Tracks = new List<Track>(), Arcs = new List<Track>();
         public List<Via> Vias = new List<Via>();
+        public List<Fill> Fills = new List<Fill>();
+        public List<Polygon> Polygons = new List<Polygon>();
         public class Layer { public string OdbName, Type, Net; public double Thickness, Z; }
         public class Component { public string Designator; public List<Pad> Pads = new List<Pad>(); }
         public class Pad { public string Name, Net, Layer; public double X, Y, XSize, YSize; }
         public class Track { public string Layer, Net; public double X1, Y1, X2, Y2, Width, Length; }
         public class Via { public string Net, StartLayer, StopLayer; public double X, Y, Size; }
+        public class Fill { public string Layer, Net; public double X, Y, Length, Width, Rotation; }
+        public class Polygon { public string Layer, Net; public List<double[]> Points = new List<double[]>(); }
     }
 
     public static class Program
@@ -134,6 +141,37 @@ namespace PdnSolver
                 }
             }
 
+            // A fill (its rectangle turned by Rotation degrees) or a polygon joins its net's copper within its outline.
+            var outlines = board.Polygons.Select(p => new { p.Net, p.Layer, p.Points }).Concat(board.Fills.Select(f => new
+            {
+                f.Net, f.Layer, Points = new[] { 1, -1, -1, 1 }.Zip(new[] { 1, 1, -1, -1 }, (sx, sy) => Turn(f.X, f.Y, sx * f.Length / 2, sy * f.Width / 2, f.Rotation)).ToList(),
+            }));
+            foreach (var o in outlines)
+            {
+                var inside = points.Select((p, i) => i).Where(i => points[i].Net == o.Net && points[i].Layer == o.Layer && Inside(o.Points, points[i].X, points[i].Y)).ToList();
+                inside.Skip(1).ToList().ForEach(i => Join(i, inside[0]));
+            }
+
+            // A track's pieces: it is split where a point of its net and layer lies on it between its ends.
+            var pieces = tracks.SelectMany(t =>
+            {
+                double dx = t.T.X2 - t.T.X1, dy = t.T.Y2 - t.T.Y1, len2 = dx * dx + dy * dy, hw = t.T.Width / 2;
+                var length = t.T.Length > 0 ? t.T.Length : Math.Sqrt(len2);
+                var sigmaA = settings.Conductivity * t.T.Width * MilToM * copper.First(l => l.OdbName == t.T.Layer).Thickness * MilToM;
+                var along = points.Select((p, i) => new { I = i, F = len2 > 0 && !board.Arcs.Contains(t.T) ? ((p.X - t.T.X1) * dx + (p.Y - t.T.Y1) * dy) / len2 : 0 })
+                    .Where(a => a.F > 0 && a.F < 1 && a.I != t.A && a.I != t.B && points[a.I].Net == t.T.Net && points[a.I].Layer == t.T.Layer
+                        && Math.Abs(points[a.I].X - t.T.X1 - a.F * dx) <= Math.Max(hw, points[a.I].HX) + 1e-3
+                        && Math.Abs(points[a.I].Y - t.T.Y1 - a.F * dy) <= Math.Max(hw, points[a.I].HY) + 1e-3)
+                    .OrderBy(a => a.F).ToList();
+                along.Insert(0, new { I = t.A, F = 0.0 });
+                along.Add(new { I = t.B, F = 1.0 });
+                return along.Zip(along.Skip(1), (a, b) => new
+                {
+                    t.T, a.I, J = b.I, X1 = t.T.X1 + a.F * dx, Y1 = t.T.Y1 + a.F * dy, X2 = t.T.X1 + b.F * dx, Y2 = t.T.Y1 + b.F * dy,
+                    G = sigmaA / Math.Max((b.F - a.F) * length * MilToM, 1e-9),
+                });
+            }).ToList();
+
             var nodeOf = new Dictionary<int, int>();
             Func<int, int> node = p => nodeOf.TryGetValue(Find(p), out var n) ? n : (nodeOf[Find(p)] = nodeOf.Count);
             points.Select((p, i) => i).ToList().ForEach(i => node(i));
@@ -150,16 +188,9 @@ namespace PdnSolver
             Action<int, int, double> conductance = (a, b, value) => { g[a, a] += value; g[b, b] += value; g[a, b] -= value; g[b, a] -= value; };
             Action<int, int, double> current = (from, to, value) => { rhs[from] -= value; rhs[to] += value; };
 
-            var trackG = new Dictionary<Board.Track, double>();
-            foreach (var t in tracks)
+            foreach (var t in pieces.Where(t => node(t.I) != node(t.J)))
             {
-                var thickness = copper.First(l => l.OdbName == t.T.Layer).Thickness * MilToM;
-                var length = t.T.Length > 0 ? t.T.Length : Math.Sqrt(Math.Pow(t.T.X2 - t.T.X1, 2) + Math.Pow(t.T.Y2 - t.T.Y1, 2));
-                trackG[t.T] = settings.Conductivity * t.T.Width * MilToM * thickness / Math.Max(length * MilToM, 1e-9);
-                if (node(t.A) != node(t.B))
-                {
-                    conductance(node(t.A), node(t.B), trackG[t.T]);
-                }
+                conductance(node(t.I), node(t.J), t.G);
             }
 
             var pinG = 1 / settings.PinResistance;
@@ -252,13 +283,13 @@ namespace PdnSolver
                         direction.Add(dir);
                         direction.Add(dir);
                     };
-                    foreach (var t in tracks.Where(t => t.T.Net == net && t.T.Layer == layer.OdbName))
+                    foreach (var t in pieces.Where(t => t.T.Net == net && t.T.Layer == layer.OdbName))
                     {
-                        double dx = t.T.X2 - t.T.X1, dy = t.T.Y2 - t.T.Y1, len = Math.Max(Math.Sqrt(dx * dx + dy * dy), 1e-9);
-                        double nx = -dy / len * t.T.Width / 2, ny = dx / len * t.T.Width / 2, va = v[node(t.A)], vb = v[node(t.B)];
-                        var amps = (va - vb) * trackG[t.T];
+                        double dx = t.X2 - t.X1, dy = t.Y2 - t.Y1, len = Math.Max(Math.Sqrt(dx * dx + dy * dy), 1e-9);
+                        double nx = -dy / len * t.T.Width / 2, ny = dx / len * t.T.Width / 2, va = v[node(t.I)], vb = v[node(t.J)];
+                        var amps = (va - vb) * t.G;
                         var cd = Math.Abs(amps) / (t.T.Width * MilToM * layer.Thickness * MilToM);
-                        quad(new[] { new[] { t.T.X1 + nx, t.T.Y1 + ny, layer.Z }, new[] { t.T.X1 - nx, t.T.Y1 - ny, layer.Z }, new[] { t.T.X2 - nx, t.T.Y2 - ny, layer.Z }, new[] { t.T.X2 + nx, t.T.Y2 + ny, layer.Z } },
+                        quad(new[] { new[] { t.X1 + nx, t.Y1 + ny, layer.Z }, new[] { t.X1 - nx, t.Y1 - ny, layer.Z }, new[] { t.X2 - nx, t.Y2 - ny, layer.Z }, new[] { t.X2 + nx, t.Y2 + ny, layer.Z } },
                             new[] { va, va, vb, vb }, cd, new[] { Math.Sign(amps) * dx / len, Math.Sign(amps) * dy / len, 0 });
                     }
 
@@ -290,6 +321,29 @@ namespace PdnSolver
         {
             var real = owner.Keys.FirstOrDefault(p => !virtualNames.Contains(owner[p]) && p.Net == pad.Net && Math.Abs(p.X - pad.X) <= p.XSize / 2 + 1e-3 && Math.Abs(p.Y - pad.Y) <= p.YSize / 2 + 1e-3);
             return real != null ? owner[real] + "-" + real.Name : owner[pad] + "-" + pad.Name;
+        }
+
+        /// <summary>The point (dx, dy) from (x, y), turned by degrees about it.</summary>
+        private static double[] Turn(double x, double y, double dx, double dy, double degrees)
+        {
+            double c = Math.Cos(degrees * Math.PI / 180), s = Math.Sin(degrees * Math.PI / 180);
+            return new[] { x + dx * c - dy * s, y + dx * s + dy * c };
+        }
+
+        /// <summary>Whether (x, y) lies within the outline (its corners [x, y] in order).</summary>
+        private static bool Inside(List<double[]> outline, double x, double y)
+        {
+            var inside = false;
+            for (int i = 0, j = outline.Count - 1; i < outline.Count; j = i++)
+            {
+                double[] a = outline[i], b = outline[j];
+                if ((a[1] > y) != (b[1] > y) && x < a[0] + (y - a[1]) * (b[0] - a[0]) / (b[1] - a[1]))
+                {
+                    inside = !inside;
+                }
+            }
+
+            return inside;
         }
 
         /// <summary>Solves g·v = rhs with node ground at 0 V (Gaussian elimination, partial pivoting).</summary>
