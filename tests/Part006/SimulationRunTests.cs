@@ -332,5 +332,35 @@ namespace Tests.Part006
             Assert.Equal(new[] { (1000, 0), (0, 1000), (-1000, 0), (0, -1000), (1000, 1000), (-1000, 1000), (-1000, -1000), (1000, -1000), (2000, 0) }, offsets);
             Assert.All(created, c => Assert.Equal(pad.Net, ((PCB.PcbComponent)c).Members.OfType<PCB.PcbPad>().Single().Net));
         }
+
+        private static readonly string SolverData = Path.Combine(AppContext.BaseDirectory, "../../../Part006/Solver");
+
+        [Fact]
+        public void APadOnATrackBetweenItsEndsSplitsTheTrackThere()
+        {
+            // 0.7 A from J9 over 1000 mil of 10 mil P3V3 track (48.5 mOhm) to U1 (0.5 A), 0.2 A on to U2; U1's
+            // GND pad sits halfway along the 200 mil wide GND track (2.4 mOhm a half) from J9 to U2.
+            File.Copy(Path.Combine(SolverData, "two-loads.json"), Path_("two-loads.json"));
+            var simulator = Start("two-loads.json");
+            Press("Load set-up", Path.Combine(SolverData, "two-loads.pidc_config"));
+            Press("Run");
+            var u1 = CsvRow(simulator, "Current:VL_U1");
+            Assert.Equal((3.264, 0.0017), (Math.Round(Number(u1[3]), 3), Math.Round(Number(u1[5]), 4)));
+            Assert.Equal(3.254, Number(CsvRow(simulator, "Current:VL_U2")[3]), 3);
+            Assert.Equal("Fail", progress.Last().Message);
+        }
+
+        [Fact]
+        public void APolygonAndATurnedFillJoinTheGroundPadsWithinThem()
+        {
+            // No GND track: a polygon round J9's and U1's GND pads, a fill turned by 90 degrees round U1's and U2's.
+            File.Copy(Path.Combine(SolverData, "pour.json"), Path_("pour.json"));
+            var simulator = Start("pour.json");
+            Press("Load set-up", Path.Combine(SolverData, "two-loads.pidc_config"));
+            Press("Run");
+            var rows = new[] { "Current:VL_U1", "Current:VL_U2" }.Select(d => CsvRow(simulator, d)).ToList();
+            Assert.Equal(new[] { 3.266, 3.256 }, rows.Select(r => Math.Round(Number(r[3]), 3)));
+            Assert.All(rows, r => Assert.Equal(0, Number(r[5]), 6));
+        }
     }
 }
