@@ -82,8 +82,8 @@ namespace PDNAnalyzer.Source_Code
 
         /// <summary>
         /// Reads the solver's voltage/current CSV into the results of the source and load models:
-        /// each model takes its device's rows, a source the total and the largest pin current, a load
-        /// the lowest voltage.
+        /// each model takes the rows of its device (named as the export corrected it), a source the
+        /// total and the largest pin current, a load the lowest voltage.
         /// </summary>
         public void LoadCSVFile(string csvFile)
         {
