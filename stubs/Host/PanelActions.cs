@@ -10,7 +10,7 @@
 //          --open-doc <board>          (opens it as the current document: notification 3)
 //          --close-doc <board>         (closes it: notification 19)
 //          --print <panel caption>     (prints another panel)
-//          --press <panel caption>:<button text>   (clicks it on another panel and waits while it is disabled)
+//          --press <panel caption>:<button text>   (clicks it on another panel, as --press= does)
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -52,7 +52,7 @@ namespace Host
                     return true;
                 }
 
-                Print(args[i] == "--print" || args[i] == "--press" ? client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == args[i + 1].Split(':')[0]) : view);
+                Print(args[i] == "--print" || args[i] == "--press" ? Panel(client, args[i + 1].Split(':')[0]) : view);
             }
 
             Session.Finish(client, testMode);
@@ -79,6 +79,11 @@ namespace Host
             var notification = new DXP.DocumentNotification(code, document);
             client.SendNotification(notification);
             view.ReceiveNotification(notification);
+        }
+
+        private static DXP.ServerPanelView Panel(DXP.Client client, string caption)
+        {
+            return client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == caption);
         }
 
         private static bool Step(DXP.Client client, DXP.ServerPanelView view, string step, string value)
@@ -138,13 +143,7 @@ namespace Host
                     break;
                 case "--press":
                     var target = value.Split(':');
-                    var pressed = All(client.ServerViews.OfType<DXP.ServerPanelView>().First(v => v.Caption == target[0]).Frm).OfType<Button>().First(b => b.Text == target[1]);
-                    pressed.PerformClick();
-                    while (!pressed.Enabled)
-                    {
-                        Pump(50);
-                    }
-
+                    PanelPresses.Press(All(Panel(client, target[0]).Frm).OfType<Button>().First(b => b.Text == target[1]), TimeSpan.FromMinutes(10));
                     break;
                 default:
                     Console.Error.WriteLine("unknown step " + step);

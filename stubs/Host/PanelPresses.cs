@@ -127,7 +127,14 @@ namespace Host
                 return false;
             }
 
-            Console.WriteLine("[press] " + text);
+            Press(button, timeout);
+            return true;
+        }
+
+        /// <summary>Clicks the button and waits while it is disabled; then prints the labels beside it.</summary>
+        public static void Press(Button button, TimeSpan timeout)
+        {
+            Console.WriteLine("[press] " + button.Text);
             button.PerformClick();
             var clock = Stopwatch.StartNew();
             while (!button.Enabled && clock.Elapsed < timeout)
@@ -140,8 +147,6 @@ namespace Host
             {
                 Console.WriteLine("[panel] " + label.Text);
             }
-
-            return true;
         }
     }
 }

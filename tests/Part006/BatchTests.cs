@@ -237,14 +237,7 @@ namespace Tests.Part006
             var board = (PCB.PcbBoard)Item("light").Simulator.Board;
             Host.PanelActions.All(resultPanel).OfType<Button>().Single(b => b.Text == "Clear").PerformClick();
             Assert.Empty(board.Meshes);
-            var run = Host.PanelActions.All(Commands.MainPanelView.Frm).OfType<Button>().Single(b => b.Text == "Run");
-            run.PerformClick();
-            var watch = Stopwatch.StartNew();
-            while (!run.Enabled && watch.Elapsed.TotalSeconds < 60)
-            {
-                Host.PanelActions.Pump(20);
-            }
-
+            Host.PanelPresses.Press(Host.PanelActions.All(Commands.MainPanelView.Frm).OfType<Button>().Single(b => b.Text == "Run"), TimeSpan.FromMinutes(1));
             Assert.NotEmpty(board.Meshes);
         }
 
