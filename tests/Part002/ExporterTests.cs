@@ -110,6 +110,8 @@ namespace Tests.Part002
             Assert.Contains("padstack \"U1-1\" def=\"Pad\" net=\"A\" at (390mil 300mil) rotation=0 layers=\"Bottom\"..\"Bottom\" map=3->0", lines);
             Assert.Contains("padstack \"U1-2\" def=\"Pad\" net=\"A\" at (405mil 300mil) rotation=0 layers=\"Bottom\"..\"Bottom\" map=3->0", lines);
             Assert.Contains(lines, l => l.StartsWith("padstackdef \"Pad\" ") && l.EndsWith("; \"Top\" RegularPad Rectangle(20mil 10mil) offset 0mil 0mil rotation 0"));
+            // A round hole is drilled at the hole size, whatever hole width the pad keeps.
+            Assert.Contains(lines, l => l.StartsWith("padstackdef ") && l.Contains(" hole=Circle(20mil) "));
         }
 
         [Fact]

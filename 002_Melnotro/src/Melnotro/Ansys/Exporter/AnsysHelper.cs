@@ -491,7 +491,7 @@ namespace Melnotro.Ansys.Exporter
                     case PCB.TExtendedHoleType.eRoundHole:
                         padStackDefData.SetHoleParameters(
                             PadGeometryType.Circle,
-                            new List<Value>() { ToMilStr(holeSizeY) },
+                            new List<Value>() { ToMilStr(pholeSizeX) },
                             0,
                             0,
                             0);
