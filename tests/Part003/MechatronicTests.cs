@@ -102,14 +102,16 @@ namespace Tests.Part003
             Assert.True(Box(page, "ExportCopper").Checked && Box(page, "ExportTopAndBottomCopperOnly").Enabled);
             Assert.False(page.GetModified());
 
+            // The settings keep their values until the page is collected, so a cancel keeps them.
             Box(page, "ExportComponentParameters").Checked = true;
-            Assert.True(settings.ExportComponentParameters);
             Box(page, "ExportCopper").Checked = false;
-            Assert.False(settings.ExportCopper || Box(page, "ExportTopAndBottomCopperOnly").Enabled);
+            page.SetDefaultState();
+            Assert.False(settings.ExportComponentParameters || !settings.ExportCopper || Box(page, "ExportTopAndBottomCopperOnly").Enabled);
             Assert.True(page.GetModified());
 
-            settings.ExportComponentParameters = false;
+            Box(page, "ExportComponentParameters").Checked = true;
             Assert.True(Host.HostActions.CollectOptionsPage(page));
+            Assert.False(settings.ExportCopper);
             Assert.True(settings.ExportComponentParameters);
             Assert.False(page.GetModified());
             Assert.Equal(-1, page.GetNotificationCode());

@@ -44,7 +44,6 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             ExportComponentParametersCheckBox.TabIndex = 3;
             ExportComponentParametersCheckBox.Text = "Export Component Parameters";
             ExportComponentParametersCheckBox.UseVisualStyleBackColor = true;
-            ExportComponentParametersCheckBox.CheckedChanged += ExportComponentParametersCheckBox_CheckedChanged;
             // 
             // ExportCopperCheckBox
             // 
@@ -68,7 +67,6 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             ExportTopAndBottomCopperOnlyCheckBox.Text = "Top And Bottom Layers Only";
             ExportTopAndBottomCopperOnlyCheckBox.Visible = false;
             ExportTopAndBottomCopperOnlyCheckBox.UseVisualStyleBackColor = true;
-            ExportTopAndBottomCopperOnlyCheckBox.CheckedChanged += ExportTopAndBottomCopperOnlyCheckBox_CheckedChanged;
             // 
             // AdOptionsForm
             // 
@@ -82,20 +80,13 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
 
         }
 
-        private void ExportComponentParametersCheckBox_CheckedChanged(object sender, EventArgs e)
-        {
-            _settingsService.ExportComponentParameters = ExportComponentParametersCheckBox.Checked;
-        }
-
+        /// <summary>
+        /// A change only updates the page; the settings service takes the values when the host
+        /// collects the page, so a cancelled dialog leaves them as they were.
+        /// </summary>
         private void ExportCopperCheckBox_CheckedChanged(object sender, EventArgs e)
         {
-            _settingsService.ExportCopper = ExportCopperCheckBox.Checked;
             UpdateControls();
-        }
-
-        private void ExportTopAndBottomCopperOnlyCheckBox_CheckedChanged(object sender, EventArgs e)
-        {
-            _settingsService.ExportTopAndBottomCopperOnly = ExportTopAndBottomCopperOnlyCheckBox.Checked;
         }
 
         /// <summary>
@@ -125,9 +116,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
         }
 
         /// <summary>
-        /// Loading the settings fires the change handlers, which write the same values back to the
-        /// settings service. The baseline is taken last so a freshly loaded page reports no
-        /// changes.
+        /// The baseline is taken last so a freshly loaded page reports no changes.
         /// </summary>
         protected override void SetStateControlsImpl()
         {

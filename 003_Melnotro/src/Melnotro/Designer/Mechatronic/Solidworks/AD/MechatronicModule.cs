@@ -39,8 +39,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             PlatformStrings.ProductName = "Connector";
 
             // Imports must be satisfied before any service field is used; every following call
-            // dereferences an imported field, so a failed composition surfaces here as a null
-            // reference.
+            // dereferences an imported field.
             var composition = Compose();
             composition.SatisfyImportsOnce(this);
             licenseService.Initialize(SWLicensingADProductId, SWLicensingADItemId);
@@ -57,7 +56,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
 
         /// <summary>
         /// Builds a container from the plug-in's own folder rather than the host's, so the listed
-        /// assemblies must sit beside this one. Returns null when resolving the composition service
+        /// assemblies must sit beside this one. Throws when resolving the composition service
         /// throws.
         /// </summary>
         private IComponentCompositionService Compose()
@@ -92,14 +91,13 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             }
             catch (Exception e)
             {
-                // Loader exceptions are read but not rethrown; any failure here, of any type, ends
-                // in a null return.
+                // Any failure here, of any type, is rethrown so its cause reaches the host.
                 if (e is ReflectionTypeLoadException)
                 {
                     var typeLoadException = e as ReflectionTypeLoadException;
                     var loaderExceptions = typeLoadException.LoaderExceptions;
                 }
-                return null;
+                throw;
             }
          }
 
@@ -221,10 +219,10 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             policy.ChangeEnableDescriptionSet(DataChangeType.Delete, DataChangeObjectType.Component,
                 "Cannot apply component add change originated from MCAD side.");
             policy.IsChangeEnableSet(DataChangeType.Change, DataChangeObjectType.Component, false);
-            policy.ChangeEnableDescriptionSet(DataChangeType.Delete, DataChangeObjectType.Component,
+            policy.ChangeEnableDescriptionSet(DataChangeType.Change, DataChangeObjectType.Component,
                 "Cannot apply component removal change originated from MCAD side.");
             policy.IsChangeEnableSet(DataChangeType.Modify, DataChangeObjectType.ComponentType, false);
-            policy.ChangeEnableDescriptionSet(DataChangeType.Delete, DataChangeObjectType.Component,
+            policy.ChangeEnableDescriptionSet(DataChangeType.Modify, DataChangeObjectType.ComponentType,
                 "Cannot apply component type shape change originated from MCAD side.");
         }
 
