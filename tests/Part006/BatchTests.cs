@@ -49,12 +49,17 @@ namespace Tests.Part006
             return path;
         }
 
-        private void Open(string board)
+        /// <summary>The panel opened with the board, or with another document current when one is given.</summary>
+        private void Open(string board, string current = null)
         {
             client = Host.Program.StartClient(board, true);
             client.DataFolder = Path.Combine(work, "data");
             var assembly = typeof(PDNAnalyzerServerModule).Assembly.Location;
             Host.Program.LoadPlugin(client, assembly);
+            if (current != null)
+            {
+                client.OpenDocument("SCH", current);
+            }
             view = (BatchProcessView)Host.PanelActions.OpenPanel(client, assembly, typeof(BatchProcessView).FullName + "=" + typeof(BatchProcessPanel).FullName);
         }
 
@@ -289,6 +294,18 @@ namespace Tests.Part006
             client.CloseDocument(documentA);
             Host.PanelActions.Notify(client, view, 19, documentA);
             Assert.False(view.Frm.Enabled);
+        }
+
+        [Fact]
+        public void APanelOpenedWithoutABoardWaitsDisabledForOne()
+        {
+            var a = Board("a");
+            Open(a, Path.Combine(work, "a", "sheet.SchDoc"));
+            Assert.False(view.Frm.Enabled);
+
+            Host.PanelActions.Notify(client, view, 3, client.OpenDocument("PCB", a));
+            Assert.True(view.Frm.Enabled);
+            Assert.Equal(Path.Combine(work, "a", "PDNAnalyzer_BatchResults"), Host.PanelActions.All(view.Frm).OfType<TextBox>().Single().Text);
         }
     }
 }

@@ -92,15 +92,15 @@ namespace Tests.Part006
         }
 
         [Fact]
-        public void ConductivityBackToCopperLocksTheFieldsWithTheFirstMaterial()
+        public void ConductivityBackToCopperLocksTheFieldsWithTheSelectedMaterial()
         {
             var form = Open(new FrmConductivitySel());
             Get<ComboBox>(form, "cmbCopperSelect").SelectedIndex = 1;
             Get<RadioButton>(form, "optCustom").Checked = true;
             Get<RadioButton>(form, "optCopper").Checked = true;
             Assert.False(Get<TextBox>(form, "txtbConduc").Enabled);
-            Assert.Equal(5.8e7, double.Parse(Get<TextBox>(form, "txtbConduc").Text));
-            Assert.Equal("0.00393", Get<TextBox>(form, "txtCoefficient").Text);
+            Assert.Equal(5.65e7, double.Parse(Get<TextBox>(form, "txtbConduc").Text));
+            Assert.Equal("0.00382", Get<TextBox>(form, "txtCoefficient").Text);
             Assert.Equal(5.65e7, double.Parse(Get<Label>(form, "lbBaseConduc").Text));
 
             Get<Button>(form, "btnOK").PerformClick();

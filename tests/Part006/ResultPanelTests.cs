@@ -136,6 +136,11 @@ namespace Tests.Part006
             Assert.Contains("The scale min and max values are invalid", error);
             Assert.Equal(shown, Board(simulator).Meshes);
 
+            // The unit after a number is no prefix: "4 A/mm^2" is 4.
+            max.Text = "4 A/mm^2";
+            button("updateButton").PerformClick();
+            Assert.Equal("4.000", (string)Meshes(simulator).Last()["Texts"][7]["Text"]);
+
             // Probe: each picked point shows the value under it in the next prompt.
             Field<RadioButton>(panel, "voltageRadioButton").Checked = true;
             Field<RadioButton>(panel, "autoRadioButton").Checked = true;
@@ -246,7 +251,7 @@ namespace Tests.Part006
 
         [Theory]
         [InlineData(CurrentDensityUnit.APerM2, CurrentDensityUnit.APerMM2, 2e6, 2)]
-        [InlineData(CurrentDensityUnit.APerMM2, CurrentDensityUnit.APerMil2, 1, 0.64516)]
+        [InlineData(CurrentDensityUnit.APerMM2, CurrentDensityUnit.APerMil2, 1, 6.4516e-4)]
         public void ThresholdFollowsTheUnitChange(CurrentDensityUnit from, CurrentDensityUnit to, double value, double expected)
         {
             var simulator = Simulator();

@@ -203,7 +203,12 @@ namespace PDNAnalyzer.Common
                 doubleUnitString = expr.Match(text).Groups[1].Value;
                 string unitval = expr.Match(text).Groups[4].Value;
 
-                double.TryParse(doubleUnitString, out result);
+                // A prefix letter with no number before it, as in "none", is no number.
+                if (!double.TryParse(doubleUnitString, out result))
+                {
+                    doubleUnitString = "0";
+                    return false;
+                }
                 if(unitval == "T")
                 {
                     result *= 1e12;

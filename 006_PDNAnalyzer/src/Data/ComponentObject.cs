@@ -70,9 +70,8 @@ namespace PDNAnalyzer.Data {
     }
 
     /// <summary>
-    /// Reads a resistance from the first space-separated token of text. Returns false for null or
-    /// empty text or a token with no digit; once the token holds a digit, both parse paths return
-    /// true.
+    /// Reads a resistance from the first space-separated token of the trimmed text. Returns false
+    /// for null or empty text, a token with no digit, or a token whose number does not parse.
     /// </summary>
     private bool GuessResistanceValue(string text) {
       if ( string.IsNullOrEmpty( text ) ) {
@@ -83,7 +82,7 @@ namespace PDNAnalyzer.Data {
 
       string valueCache = text.Trim();
 
-      string[] splitStr = text.Split( ' ' );
+      string[] splitStr = valueCache.Split( ' ' );
       if ( splitStr.Count() > 0 ) {
         valueCache = splitStr[0];
       }
@@ -118,7 +117,7 @@ namespace PDNAnalyzer.Data {
         }
       }
       else {
-        StringUtils.TryParseDoubleString( valueCache, out resValue, out resUnit);
+        guessedSuccessful = StringUtils.TryParseDoubleString( valueCache, out resValue, out resUnit);
         this.resistance = resValue;
         if ( resUnit.Length > 0 ) {
           int index = valueCache.IndexOf( resUnit );
@@ -126,7 +125,6 @@ namespace PDNAnalyzer.Data {
             fraction = valueCache.Remove( index, resUnit.Length );
           }
         }
-        guessedSuccessful = true;
       }
 
 

@@ -115,7 +115,7 @@ namespace PDNAnalyzer.Data
                         result = value * 1e-6;
                         break;
                     case CurrentDensityUnit.APerMil2:
-                        result = value * 645.16 * 1e-9;
+                        result = value * 645.16 * 1e-12;
                         break;
                 }
                 return result;
@@ -137,7 +137,7 @@ namespace PDNAnalyzer.Data
                         result = value / 1e-6;
                         break;
                     case CurrentDensityUnit.APerMil2:
-                        result = value / 645.16 / 1e-9;
+                        result = value / 645.16 / 1e-12;
                         break;
                 }
                 return result;
@@ -574,7 +574,9 @@ namespace PDNAnalyzer.Data
 
             double textZ = 0;
             double textValue = (settings.ScaleMaxValue - settings.ScaleMinValue) / (numNumbers - 1);
-            if (settings.LoadMeshKind == MeshKind.CurrentDensity)
+            // Labels follow the colours: log-spaced where LogNormalize colours on a log scale.
+            bool logLabels = settings.UseLogScale && (settings.ScaleMaxValue - settings.ScaleMinValue) > 1000;
+            if (logLabels)
             {
                 // Current-density labels step evenly in log10(value+1). For example, with min 0
                 // and max 9999 the step is 4/7, and label 7 shows 9999 before unit conversion.
@@ -591,9 +593,12 @@ namespace PDNAnalyzer.Data
                 double valueToString = settings.ScaleMinValue + (i * textValue);
                 if (settings.LoadMeshKind == MeshKind.CurrentDensity)
                 {
-                    double logValue = Math.Log10(settings.ScaleMinValue + 1);
-                    valueToString = logValue + (i * textValue);
-                    valueToString = Math.Pow(10, valueToString) - 1;
+                    if (logLabels)
+                    {
+                        double logValue = Math.Log10(settings.ScaleMinValue + 1);
+                        valueToString = logValue + (i * textValue);
+                        valueToString = Math.Pow(10, valueToString) - 1;
+                    }
                     valueToString = Settings.GetCurrentDensityValue(valueToString, settings.CurrentDensityUnit);
                 }
 

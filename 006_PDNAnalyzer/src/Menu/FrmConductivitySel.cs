@@ -163,8 +163,7 @@ namespace PDNAnalyzer.Menu {
     }
 
     /// <summary>
-    /// Copper mode fills the fields from the first material, not the combo selection, and locks
-    /// them. Custom mode unlocks them and shows customConduc, leaving the base temperature and the
+    /// Copper mode fills the fields from the material selected in the combo and locks them. Custom mode unlocks them and shows customConduc, leaving the base temperature and the
     /// coefficient as they were.
     /// </summary>
     private void setErrorMsgState(ConductorState state) {
@@ -173,9 +172,9 @@ namespace PDNAnalyzer.Menu {
         // Setting Checked here can re-enter the handler once. The second pass finds it already
         // true, so no further event fires.
         optCopper.Checked = true;
-        txtBaseT.Text = Convert.ToString( CopperMaterialList[0].BaseTemperature );
-        txtbConduc.Text = Convert.ToString( CopperMaterialList[0].Conductiviy );
-        txtCoefficient.Text = Convert.ToString( CopperMaterialList[0].Coefficient );
+        txtBaseT.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].BaseTemperature );
+        txtbConduc.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].Conductiviy );
+        txtCoefficient.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].Coefficient );
         txtBaseT.Enabled = false;
         txtbConduc.Enabled = false;
         txtCoefficient.Enabled = false;

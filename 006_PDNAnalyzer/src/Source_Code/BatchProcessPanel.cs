@@ -110,7 +110,7 @@ namespace PDNAnalyzer.Source_Code
 
         private void RefreshFromView()
         {
-            if (viewModel == null)
+            if (viewModel == null || !Enabled)
                 return;
             refreshing = true;
             try

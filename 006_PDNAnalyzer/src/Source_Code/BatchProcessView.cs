@@ -38,6 +38,8 @@ namespace PDNAnalyzer.Source_Code
             
             batchSimulators = new Dictionary<PCB.IPCB_Board, BatchSimulator>();
 
+            // Without a current board the panel waits disabled until a board is focused.
+            form.Enabled = currentBoard != null;
             form.ViewModel = this;
         }
 
@@ -45,7 +47,7 @@ namespace PDNAnalyzer.Source_Code
         /// Each board gets one simulator, created on first access and kept for the life of the
         /// view, so batches on several boards can coexist. Its events are subscribed only at
         /// creation, so they are never attached twice. currentBoard must be non-null here, because
-        /// a Dictionary throws on a null key.
+        /// a Dictionary throws on a null key; without one the panel is disabled and does not read it.
         /// </summary>
         public BatchSimulator CurretBatchSimulator
         {
@@ -162,7 +164,7 @@ namespace PDNAnalyzer.Source_Code
         {
             get
             {
-                return (CurretBatchSimulator.IsBusy());
+                return (currentBoard != null && CurretBatchSimulator.IsBusy());
             }
         }
 
