@@ -49,6 +49,7 @@ namespace PDNAnalyzer.Source_Code
 
             this.simulatorWorker.DoWork += new DoWorkEventHandler(this.SimulatorWorker_DoWork);
             this.simulatorWorker.ProgressChanged += new ProgressChangedEventHandler(this.SimulatorWorker_ProgressChanged);
+            this.simulatorWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.SimulatorWorker_RunWorkerCompleted);
 
             this.timerWorker = new BackgroundWorker();
 
@@ -144,6 +145,20 @@ namespace PDNAnalyzer.Source_Code
 
 
         /// <summary>
+        /// An error thrown inside the worker stops the timer worker and ends the run as failed with
+        /// its message.
+        /// </summary>
+        private void SimulatorWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null && this.simulator != null)
+            {
+                this.timerWorker.CancelAsync();
+                this.simulator.NotifySimulateProgressChanged(e.Error.Message, ProgressStatus.EndFailed, 100);
+            }
+        }
+
+
+        /// <summary>
         /// TimerWorker_DoWork
         /// </summary>
         /// <param name="sender"></param>
@@ -154,14 +169,14 @@ namespace PDNAnalyzer.Source_Code
 
             int count = 1;
 
-            // The loop ends on a finishing status or on cancellation. Any other status waits in 50
-            // ms steps.
+            // The loop ends on a finishing status or on cancellation. Any other status, and a phase
+            // already counted to its end, waits in 50 ms steps.
             while (this.status != ProgressStatus.FinishSolver && this.status != ProgressStatus.EndFailed && this.status != ProgressStatus.EndSuccessfullly)
             {
-                if (this.status == ProgressStatus.StartODB)
+                if (this.status == ProgressStatus.StartODB && count < ODBPart)
                 {
-                    // Counts from the last real report up to 39, one step per 50 ms.
-                    count = this.currentProcess;
+                    // Counts on from the last real report up to 39, one step per 50 ms, once.
+                    count = System.Math.Max(count, this.currentProcess);
 
                     for (; count < ODBPart; count++)
                     {
@@ -175,10 +190,11 @@ namespace PDNAnalyzer.Source_Code
                         }
                     }
                 }
-                else if (this.status == ProgressStatus.StartSolver)
+                else if (this.status == ProgressStatus.StartSolver && count < 98)
                 { 
-                    // Counts on from the current value up to 97, so the real finish report
+                    // Counts on from the solver's start report up to 97, so the real finish report
                     // supplies 100.
+                    count = System.Math.Max(count, this.currentProcess);
                     for (; count < 98; count++)
                     {
                         worker.ReportProgress(count, this.status);
