@@ -569,14 +569,18 @@ namespace PDNAnalyzer
         private void SrcCompLabel_DoubleClick(object sender, EventArgs e)
         {
             // The dialog gets the simulator manager as is, which is null if Init was never called.
-            Dialogs.SourcePropertyDialog sourceDig = new Dialogs.SourcePropertyDialog(this.simulatorManager);
-            sourceDig.ShowDialog(this);
+            using (Dialogs.SourcePropertyDialog sourceDig = new Dialogs.SourcePropertyDialog(this.simulatorManager))
+            {
+                sourceDig.ShowDialog(this);
+            }
         }
 
         private void LoalGraphicLabel_DoubleClick(object sender, EventArgs e)
         {
-            Dialogs.LoadPropertyDialog loadDig = new Dialogs.LoadPropertyDialog(this.simulatorManager);
-            loadDig.ShowDialog(this);
+            using (Dialogs.LoadPropertyDialog loadDig = new Dialogs.LoadPropertyDialog(this.simulatorManager))
+            {
+                loadDig.ShowDialog(this);
+            }
         }
     }
 
@@ -620,9 +624,11 @@ namespace PDNAnalyzer
         /// </summary>
         public void Edit(Control parent)
         {
-            Dialogs.ComponentPropertyDialog compDialog = new Dialogs.ComponentPropertyDialog();
-            compDialog.SetData(this.components);
-            compDialog.ShowDialog(parent);      
+            using (Dialogs.ComponentPropertyDialog compDialog = new Dialogs.ComponentPropertyDialog())
+            {
+                compDialog.SetData(this.components);
+                compDialog.ShowDialog(parent);
+            }
         }
     }
 }

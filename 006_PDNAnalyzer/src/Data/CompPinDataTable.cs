@@ -31,10 +31,12 @@ namespace PDNAnalyzer.Data {
     }
 
     /// <summary>
-    /// Keeps the caller's list as the source of the rows.
+    /// Keeps the caller's list as the source of the rows; deleting a row removes its model from
+    /// the list.
     /// </summary>
     public CompPinDataTable(string name, IList<CompPinModel> components) : this(name) {
       dataSources = components;
+      InitializeComponent();
       SetData( components );
     }
     
@@ -74,11 +76,12 @@ namespace PDNAnalyzer.Data {
     private void InitializeComponent( ) {
       ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
 
-      this.RowDeleted += new System.Data.DataRowChangeEventHandler(this.CompPinDataTable_RowDeleted);
+      // A deleted row's values can no longer be read, so the model is taken while it is deleting.
+      this.RowDeleting += new System.Data.DataRowChangeEventHandler(this.CompPinDataTable_RowDeleting);
       ((System.ComponentModel.ISupportInitialize)(this)).EndInit();
     }
 
-    private void CompPinDataTable_RowDeleted(object sender, DataRowChangeEventArgs e) {
+    private void CompPinDataTable_RowDeleting(object sender, DataRowChangeEventArgs e) {
       var item = this.GetComponentFromRow( e.Row );
       this.dataSources.Remove( item );
     }

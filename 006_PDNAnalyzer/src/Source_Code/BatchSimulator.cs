@@ -208,7 +208,8 @@ namespace PDNAnalyzer.Source_Code
                 // full path.
                 if (this.batchModel.BatchItemModels.Exists(x => x.ConfigFilePath == config))
                     continue;
-                // An exception skips only this setup file, and the remaining files still import.
+                // An exception skips only this setup file, with its message, and the remaining files
+                // still import.
                 try
                 {
                     this.BeginHourGlass();
@@ -236,9 +237,10 @@ namespace PDNAnalyzer.Source_Code
                     }
                     this.EndHourGlass();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    this.EndHourGlass();
+                    DXP.Utils.ShowError(ex.Message, "");
                 }
             }
             // The list change is raised once, and only if at least one item was added.

@@ -41,10 +41,10 @@ namespace PDNAnalyzer.Source_Code
 			if (this.simulator == simulator)
 				return;
 
-			// The min/max boxes stay disabled until Manual is checked;
-			// AutoOrManualRadioButton_CheckedChanged enables them.
-			this.minTextBox.Enabled = false;
-			this.maxTextBox.Enabled = false;
+			// The min/max boxes follow the Manual radio; when InitControls changes it,
+			// AutoOrManualRadioButton_CheckedChanged sets them again.
+			this.minTextBox.Enabled = this.manualRadioButton.Checked;
+			this.maxTextBox.Enabled = this.manualRadioButton.Checked;
 				
 			//init data
 			this.simulator = simulator;
@@ -414,7 +414,7 @@ namespace PDNAnalyzer.Source_Code
             string start = DefaultMessage + ExitTip;
             // Keeps probing until ChooseLocation returns false. Each prompt shows the previous
             // point's value, or the default message when no mesh value was found there.
-            while (this.simulator.Board.ChooseLocation(ref x, ref y, start))
+            while (this.simulator != null && this.simulator.Board.ChooseLocation(ref x, ref y, start))
             {
                 int layerIndex, i, j;
                 string realNet;

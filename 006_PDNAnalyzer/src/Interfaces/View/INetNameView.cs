@@ -1,5 +1,6 @@
 using System;
 using PDNAnalyzer.Common;
+using PDNAnalyzer.Interfaces.Controllers;
 
 namespace PDNAnalyzer.Interfaces.View
 {
@@ -17,5 +18,7 @@ namespace PDNAnalyzer.Interfaces.View
         bool EnableDelete { get; set; }
 
         event EventHandler OnDelete;
+
+        INetNameController Controller { get; set; }
     }
 }

@@ -106,12 +106,11 @@ namespace PDNAnalyzer.WPF.ViewModel.ResultTables
                     AddObjectsLine(new Item("Via Current (A)"), new Item(StringUtils.DoubleToEngineerString(marg, DefaultSignificantCount)), GetCommonPassFailItem(isPass), new Item(minViaResult.Net));
                 }
             }
-            // Ranking uses per-via criteria, while the reported margin uses the global
-            // ViaMaxCurrentDensity setting.
+            // Ranking and the reported margin both use each via's own density criterion.
             var minViaDensityResult = simulator.SimulateResult.FindViaResultsForNetwork(network).MinimumOrDefault(via => via.MaxCurrentDensityCriteria == 0 ? double.MaxValue : via.MaxCurrentDensityCriteria - via.MaxCurrentDensity);
-            if (minViaDensityResult != null && Math.Abs(simulator.Settings.Conductors.ViaMaxCurrentDensity) > 1E-12)
+            if (minViaDensityResult != null && Math.Abs(minViaDensityResult.MaxCurrentDensityCriteria) > 1E-12)
             {
-                var max = simulator.Settings.Conductors.ViaMaxCurrentDensity;
+                var max = minViaDensityResult.MaxCurrentDensityCriteria;
                 var current = minViaDensityResult.MaxCurrentDensity;
                 var marg = max - current;
                 var isPass = marg >= 0;

@@ -113,9 +113,7 @@ namespace PDNAnalyzer.WPF.ViewModel.ResultTables
                     AddObjectsLine(new Item("Via Current"), new Item(PrepareMarginInPercent(percentage)), GetCommonPassFailItem(isPass), new Item(minViaResult.Net));
                 }
             }
-            // Ranking uses each via's own density criterion, but the row below uses the global via
-            // density setting. The two values can differ, so the row can show a via other than the
-            // one with the worst margin under the global limit.
+            // Ranking and the row below both use each via's own density criterion.
             var minViaDensityResult = simulator.SimulateResult.FindViaResultsForNetwork(network).MinimumOrDefault(via =>
             {
                 var dif = via.MaxCurrentDensityCriteria - via.MaxCurrentDensity;
@@ -126,11 +124,11 @@ namespace PDNAnalyzer.WPF.ViewModel.ResultTables
                 return double.MaxValue;
             });
 
-            // The row is skipped when the global via density limit is about zero, even if some via
-            // has its own criterion.
-            if (minViaDensityResult != null && Math.Abs(simulator.Settings.Conductors.ViaMaxCurrentDensity) > 1E-12)
+            // The row is skipped when the chosen via's criterion is about zero, which means no via
+            // has one.
+            if (minViaDensityResult != null && Math.Abs(minViaDensityResult.MaxCurrentDensityCriteria) > 1E-12)
             {
-                var max = simulator.Settings.Conductors.ViaMaxCurrentDensity;
+                var max = minViaDensityResult.MaxCurrentDensityCriteria;
                 var current = minViaDensityResult.MaxCurrentDensity;
                 var criteria = max - current;
                 var isPass = criteria >= 0;

@@ -218,7 +218,7 @@ namespace PDNAnalyzer.WPF.ViewModel.ResultTables
 
             //  Via Current Density
 
-            ViaResult viaMaxDensMin = simulator.SimulateResult.ViasResult.MinimumOrDefault(via => via.MaxCurrentDensityCriteria != 0 ? (via.MaxCurrentDensityCriteria - via.MaxCurrentDensity) / simulator.Settings.Conductors.ViaMaxCurrentDensity : double.MaxValue);
+            ViaResult viaMaxDensMin = simulator.SimulateResult.ViasResult.MinimumOrDefault(via => via.MaxCurrentDensityCriteria != 0 ? (via.MaxCurrentDensityCriteria - via.MaxCurrentDensity) / via.MaxCurrentDensityCriteria : double.MaxValue);
             // The row is shown only when the chosen via has a nonzero density criterion. If every
             // via had a zero criterion, each one scored double.MaxValue and the minimum carries no
             // information.
