@@ -60,7 +60,8 @@ namespace PDNAnalyzer.Source_Code
             removeButton.Click += (s, e) => viewModel.RemoveItems(SelectedItems());
             reloadButton.Click += (s, e) => viewModel.ReloadItems(SelectedItems());
             clearButton.Click += (s, e) => viewModel.ClearBatchItems();
-            runButton.Click += (s, e) => viewModel.Run();
+            // The batch is busy once Run returns, so Run is disabled before its first progress.
+            runButton.Click += (s, e) => { viewModel.Run(); UpdateButtons(); };
             cancelButton.Click += (s, e) => viewModel.Cancel();
             viewResultButton.Click += (s, e) => viewModel.ViewResult(SelectedItems().First());
             progressBar.Dock = DockStyle.Bottom;
