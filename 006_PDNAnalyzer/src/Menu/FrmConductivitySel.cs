@@ -163,7 +163,8 @@ namespace PDNAnalyzer.Menu {
     }
 
     /// <summary>
-    /// Copper mode fills the fields from the material selected in the combo and locks them. Custom mode unlocks them and shows customConduc, leaving the base temperature and the
+    /// Copper mode fills the fields from the material selected in the combo and locks them. Custom
+    /// mode unlocks them and shows customConduc, leaving the base temperature and the
     /// coefficient as they were.
     /// </summary>
     private void setErrorMsgState(ConductorState state) {
@@ -172,9 +173,10 @@ namespace PDNAnalyzer.Menu {
         // Setting Checked here can re-enter the handler once. The second pass finds it already
         // true, so no further event fires.
         optCopper.Checked = true;
-        txtBaseT.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].BaseTemperature );
-        txtbConduc.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].Conductiviy );
-        txtCoefficient.Text = Convert.ToString( CopperMaterialList[cmbCopperSelect.SelectedIndex].Coefficient );
+        CopperMaterial material = CopperMaterialList[cmbCopperSelect.SelectedIndex];
+        txtBaseT.Text = Convert.ToString( material.BaseTemperature );
+        txtbConduc.Text = Convert.ToString( material.Conductiviy );
+        txtCoefficient.Text = Convert.ToString( material.Coefficient );
         txtBaseT.Enabled = false;
         txtbConduc.Enabled = false;
         txtCoefficient.Enabled = false;
