@@ -22,18 +22,18 @@ namespace Melnotro.Ansys.Exporter
         /// </summary>
         public static bool IsClockWiseArc(this PolySegment segment)
         {
-            double a1 = Math.Sin(Math.PI / 180 * segment.Angle1);
-            double b1 = Math.Cos(Math.PI / 180 * segment.Angle1);
-            double px = segment.Radius * b1 + segment.Cx;
-            double py = segment.Radius * a1 + segment.Cy;
+            double sin1 = Math.Sin(Math.PI / 180 * segment.Angle1);
+            double cos1 = Math.Cos(Math.PI / 180 * segment.Angle1);
+            double x1 = segment.Radius * cos1 + segment.Cx;
+            double y1 = segment.Radius * sin1 + segment.Cy;
 
-            double a2 = Math.Sin(Math.PI / 180 * segment.Angle2);
-            double b2 = Math.Cos(Math.PI / 180 * segment.Angle2);
-            double px1 = segment.Radius * b2 + segment.Cx;
-            double py1 = segment.Radius * a2 + segment.Cy;
+            double sin2 = Math.Sin(Math.PI / 180 * segment.Angle2);
+            double cos2 = Math.Cos(Math.PI / 180 * segment.Angle2);
+            double x2 = segment.Radius * cos2 + segment.Cx;
+            double y2 = segment.Radius * sin2 + segment.Cy;
 
-            return Math.Pow(px - segment.Vx, 2) + Math.Pow(py - segment.Vy, 2) >
-                   Math.Pow(px1 - segment.Vx, 2) + Math.Pow(py1 - segment.Vy, 2);
+            return Math.Pow(x1 - segment.Vx, 2) + Math.Pow(y1 - segment.Vy, 2) >
+                   Math.Pow(x2 - segment.Vx, 2) + Math.Pow(y2 - segment.Vy, 2);
         }
 
         public static string GetPrimitiveLayerName(IPCB_Board pcbBoard, IPCB_Primitive pcbPrim)
