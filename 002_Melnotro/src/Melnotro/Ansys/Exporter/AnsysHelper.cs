@@ -472,26 +472,26 @@ namespace Melnotro.Ansys.Exporter
 
             var topLayerName = PCB.IPCB_LayerStackHelper.LayerObject(pcbBoard.GetState_LayerStack(), PCB.TV6_Layer.eTopLayer).GetState_LayerName();
 
-            var pholeSizeX = pcbPad.GetState_HoleSize();
+            var holeSizeX = pcbPad.GetState_HoleSize();
             var holeSizeY = pcbPad.GetState_HoleWidth();
             // A zero hole width means a round hole, so the hole size is reused for both
             // dimensions.
             if (holeSizeY == 0)
             {
-                holeSizeY = pholeSizeX;
+                holeSizeY = holeSizeX;
             }
 
             var holeRotationAngle = pcbPad.GetState_HoleRotation();
             // No hole parameters are set when either hole dimension is zero or less, leaving a
             // holeless (SMD) definition.
-            if (holeSizeY > 0 && pholeSizeX > 0)
+            if (holeSizeY > 0 && holeSizeX > 0)
             {
                 switch (pcbPad.GetState_HoleType())
                 {
                     case PCB.TExtendedHoleType.eRoundHole:
                         padStackDefData.SetHoleParameters(
                             PadGeometryType.Circle,
-                            new List<Value>() { ToMilStr(pholeSizeX) },
+                            new List<Value>() { ToMilStr(holeSizeX) },
                             0,
                             0,
                             0);
@@ -503,7 +503,7 @@ namespace Melnotro.Ansys.Exporter
                             new List<Value>()
                                 {
                                 ToMilStr(holeSizeY),
-                                ToMilStr(pholeSizeX)
+                                ToMilStr(holeSizeX)
                                 },
                             0,
                             0,
@@ -526,7 +526,7 @@ namespace Melnotro.Ansys.Exporter
                         PCB.IPCB_LayerObjectHelper.V7_LayerID(objectOnLayer));
                 // Corner radius is the percentage of the smaller side: 50 percent on a 60 by 40
                 // pad gives 20 board units.
-                var padCorners = (int)Math.Round(((pcbPad as PCB.IPCB_Pad2).GetState_CRPercentageOnLayer(PCB.IPCB_LayerObjectHelper.V7_LayerID(objectOnLayer)) * Math.Min(padSizeOnLayerX, padSizeOnLayerY) * 0.01));
+                var padCornerRadius = (int)Math.Round(((pcbPad as PCB.IPCB_Pad2).GetState_CRPercentageOnLayer(PCB.IPCB_LayerObjectHelper.V7_LayerID(objectOnLayer)) * Math.Min(padSizeOnLayerX, padSizeOnLayerY) * 0.01));
 
                 // The corner radius is computed before this check, but a zero size skips the layer
                 // so no pad is written.
@@ -566,7 +566,7 @@ namespace Melnotro.Ansys.Exporter
                             padGeometryType = PadGeometryType.Oval;
                             padParameters.Add(ToMilStr(padSizeOnLayerX));
                             padParameters.Add(ToMilStr(padSizeOnLayerY));
-                            padParameters.Add(ToMilStr(padCorners));
+                            padParameters.Add(ToMilStr(padCornerRadius));
                             break;
                         case PCB.TShape.eRectangular:
                             padGeometryType = PadGeometryType.Rectangle;
