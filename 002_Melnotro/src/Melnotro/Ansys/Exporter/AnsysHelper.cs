@@ -63,8 +63,8 @@ namespace Melnotro.Ansys.Exporter
         internal static PointData ToPointData(double x, double y)
         {
             return new PointData(
-                (Value)ToMilStrX(x),
-                (Value)ToMilStrY(y));
+                ToMilStrX(x),
+                ToMilStrY(y));
         }
 
         public static PolygonData ToPolygonData(this PCB.IPCB_Contour pcbContour)
@@ -87,7 +87,7 @@ namespace Melnotro.Ansys.Exporter
             var points = new List<PointData>(4);
 
             // Fill corners are rotated around the fill location by the fill rotation in radians.
-            var angle = ((PCB.IPCB_RectangularPrimitive)pcbFill).GetState_Rotation().ToRad();
+            var angle = pcbFill.GetState_Rotation().ToRad();
 
             var x = pcbFill.GetState_LocationX();
             var y = pcbFill.GetState_LocationY();
