@@ -79,11 +79,10 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
             // The second argument makes the container thread-safe, since the host may call into
             // parts from more than one thread.
             var container = new CompositionContainer(catalog, true);
-            CompositionContainer currContainer = container;
             // The container exports itself both as ExportProvider and as its concrete type so
             // parts can import either to compose further objects.
-            currContainer.ComposeExportedValue<ExportProvider>(container);
-            currContainer.ComposeExportedValue(container);
+            container.ComposeExportedValue<ExportProvider>(container);
+            container.ComposeExportedValue(container);
 
             try
             {
@@ -133,7 +132,7 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
         /// </summary>
         private void RegisterCommand(string commandName, CommandProc commandProc, GetStateProc getStateProc = null)
         {
-            ((CommandLauncher)CommandLauncher).RegisterCommand(commandName, (IServerDocumentView view, ref string parameters) =>
+            CommandLauncher.RegisterCommand(commandName, (IServerDocumentView view, ref string parameters) =>
             {
                 try
                 {
