@@ -352,8 +352,8 @@ namespace Melnotro.Designer.Mechatronic.Solidworks.AD
         {
             // SendMessage takes the parameters by reference, so a local is needed; nothing is sent
             // when the client does not implement IProcessLauncher.
-            string ss = string.Empty;
-            (GlobalVars.Client as IProcessLauncher)?.SendMessage("Client:QuitFromEDAClient", ref ss, null);
+            string parameters = string.Empty;
+            (GlobalVars.Client as IProcessLauncher)?.SendMessage("Client:QuitFromEDAClient", ref parameters, null);
         }
 
         private void ShowLicenseInfo(IServerDocumentView view, ref string parameters)
