@@ -151,7 +151,7 @@ namespace PDNAnalyzer.Source_Code
                 progressState.CsvFile = "";
                 this.batchRunner.ReportProgress(Convert.ToInt32(progressPercent), progressState);
                 batchItemModel.Simulator.RunInBatch = true;
-                var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, @batchItemModel.ConfigFileName + "\\");
+                var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, batchItemModel.ConfigFileName + "\\");
                 batchItemModel.Simulator.SetWorkingDirectory(outputBaseFolder);
                 batchItemModel.Simulator.Run(true);
             }
@@ -220,7 +220,7 @@ namespace PDNAnalyzer.Source_Code
                         batchItemModel.Enabled = true;
                         batchItemModel.ConfigFilePath = config;
                         batchItemModel.Simulator = simulator;
-                        var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, @batchItemModel.ConfigFileName + @"\");
+                        var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, batchItemModel.ConfigFileName + @"\");
                         batchItemModel.Simulator.SetWorkingDirectory(outputBaseFolder);
                         batchItemModel.Simulator.SimulationProgressChanged += Simulator_SimulationProgressChanged;
                         this.batchModel.BatchItemModels.Add(batchItemModel);
@@ -267,7 +267,7 @@ namespace PDNAnalyzer.Source_Code
                         if (simulator.LoadFromTemplate(item.ConfigFilePath))
                         {
                             item.Simulator = simulator;
-                            var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, @item.ConfigFileName + @"\");
+                            var outputBaseFolder = Path.Combine(this.batchModel.ResultFolder, item.ConfigFileName + @"\");
                             item.Simulator.SetWorkingDirectory(outputBaseFolder);
                             item.Simulator.SimulationProgressChanged += Simulator_SimulationProgressChanged;
                             // Results from the old setup are cleared so they are not shown against
