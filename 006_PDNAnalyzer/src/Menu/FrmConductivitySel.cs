@@ -20,11 +20,11 @@ namespace PDNAnalyzer.Menu {
       combErrorMsg.SelectedIndex = 0;
       
       cmbCopperSelect.SelectedIndex = 0;
-      // The conductivity fields are set before setErrorMsgState, which writes them into the label.
+      // The conductivity fields are set before setConductorState, which writes them into the label.
       copConduc = 6.07e+07;
       customConduc = 5.8e+07;
       freCompensate = 0;
-      setErrorMsgState( ConductorState.Copper );
+      setConductorState( ConductorState.Copper );
 
       // The handlers are attached before the defaults below are written, so those defaults pass
       // through validation too.
@@ -33,7 +33,7 @@ namespace PDNAnalyzer.Menu {
       txtbConduc.TextChanged += textBoxValidation_OnChange;
       txtCoefficient.TextChanged += textBoxValidation_OnChange;
 
-      // These run after setErrorMsgState(Copper), so the dialog opens with these values instead of
+      // These run after setConductorState(Copper), so the dialog opens with these values instead of
       // the first material's.
       txtBaseT.Text = Convert.ToString( Constants.StandardTemperature );
       txtWorkT.Text = Convert.ToString( Constants.StandardTemperature );
@@ -152,13 +152,13 @@ namespace PDNAnalyzer.Menu {
     /// </summary>
     private void optCopper_CheckedChanged(object sender, EventArgs e) {
       if ( sender == optCopper && optCopper.Checked ) {
-        setErrorMsgState( ConductorState.Copper );
+        setConductorState( ConductorState.Copper );
       }
     }
 
     private void optCustom_CheckedChanged(object sender, EventArgs e) {
       if ( sender == optCustom && optCustom.Checked ) {
-        setErrorMsgState( ConductorState.Custom );
+        setConductorState( ConductorState.Custom );
       }
     }
 
@@ -167,7 +167,7 @@ namespace PDNAnalyzer.Menu {
     /// mode unlocks them and shows customConduc, leaving the base temperature and the
     /// coefficient as they were.
     /// </summary>
-    private void setErrorMsgState(ConductorState state) {
+    private void setConductorState(ConductorState state) {
       if ( state == ConductorState.Copper ) {
         lbBaseConduc.Text = Convert.ToString( copConduc );
         // Setting Checked here can re-enter the handler once. The second pass finds it already
