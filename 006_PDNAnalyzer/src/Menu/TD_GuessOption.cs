@@ -17,8 +17,6 @@ namespace PDNAnalyzer.Menu {
     }
 
     private void textBoxValidator(object sender, EventArgs e) {
-      TextBox tb = sender as TextBox;
-
     }
 
     /// <summary>
