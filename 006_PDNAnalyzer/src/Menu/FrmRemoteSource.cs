@@ -93,7 +93,7 @@ namespace PDNAnalyzer.Menu {
             item.MinDCVoltage = Convert.ToDouble( string.Empty == content[1] ? "0" : content[1] );
             item.MinDCSourceImpedance = Convert.ToDouble( string.Empty == content[3] ? "0" : content[3] );
             // An empty Net field becomes the text "0".
-            item.Net = Convert.ToString (string.Empty == content[4] ? "0"  : content[4]);
+            item.Net = string.Empty == content[4] ? "0" : content[4];
             item.Processed = Convert.ToBoolean( string.Empty == content[5] ? "true" : content[5] );
             item.Connections = Convert.ToInt32( string.Empty == content[6] ? "0" : content[6] );
             item.Manufacturer = content[7];
