@@ -27,7 +27,7 @@ namespace PDNAnalyzer.Source_Code
 
         private SimulatorManager simulator;
 
-        private int currentProcess;
+        private int currentProgress;
 
         private ProgressStatus status;
 
@@ -116,7 +116,7 @@ namespace PDNAnalyzer.Source_Code
             {
                 // The timer worker reads these fields to decide where to count from and when to
                 // stop.
-                this.currentProcess = e.ProgressPercentage;
+                this.currentProgress = e.ProgressPercentage;
 
                 this.status = (ProgressStatus)e.UserState;
 
@@ -176,7 +176,7 @@ namespace PDNAnalyzer.Source_Code
                 if (this.status == ProgressStatus.StartODB && count < ODBPart)
                 {
                     // Counts on from the last real report up to 39, one step per 50 ms, once.
-                    count = System.Math.Max(count, this.currentProcess);
+                    count = System.Math.Max(count, this.currentProgress);
 
                     for (; count < ODBPart; count++)
                     {
@@ -194,7 +194,7 @@ namespace PDNAnalyzer.Source_Code
                 { 
                     // Counts on from the solver's start report up to 97, so the real finish report
                     // supplies 100.
-                    count = System.Math.Max(count, this.currentProcess);
+                    count = System.Math.Max(count, this.currentProgress);
                     for (; count < 98; count++)
                     {
                         worker.ReportProgress(count, this.status);
@@ -239,7 +239,7 @@ namespace PDNAnalyzer.Source_Code
         {
             // Reset before starting so the timer loop does not see a finishing status from the
             // previous run and exit at once.
-            this.currentProcess = 0;
+            this.currentProgress = 0;
 
             this.status = ProgressStatus.StartODB;
 
