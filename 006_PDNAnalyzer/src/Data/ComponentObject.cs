@@ -138,8 +138,8 @@ namespace PDNAnalyzer.Data {
         // Built with the current separator so TryParseDoubleString reads it in the same culture.
         fraction = "0" + StringUtils.GetCurrentDecimalSeperator() + fraction;
         double fractionValue;
-        string underscore;
-        if ( StringUtils.TryParseDoubleString(fraction, out fractionValue, out underscore ) ) {
+        string fractionUnit;
+        if ( StringUtils.TryParseDoubleString(fraction, out fractionValue, out fractionUnit ) ) {
           // Lower-case m is scaled as mega here, the same as M.
           if ( valueCache.Contains( 'M' ) || valueCache.Contains('m')) {
             this.resistance += fractionValue * 1000000;
@@ -289,9 +289,7 @@ namespace PDNAnalyzer.Data {
     }
 
     public bool IsActiveComponent() {
-      bool retValue = false;
-
-      return retValue;
+      return false;
     }
 
     public List<PinObject> GetPins(NetObject net) {
