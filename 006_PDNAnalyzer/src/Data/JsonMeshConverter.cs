@@ -228,7 +228,7 @@ namespace PDNAnalyzer.Data
         /// Four equal segments: 0 is blue, 0.25 cyan, 0.5 green, 0.75 yellow and 1 red. Out of
         /// range returns false without writing.
         /// </summary>
-        static private bool CalculateColorRgbFromIndex1(float index, ref float r, ref float g, ref float b)
+        static private bool CalculateRainbowColorRgbFromIndex(float index, ref float r, ref float g, ref float b)
         {
             if (index < 0 || index > 1)
             {
@@ -316,7 +316,7 @@ namespace PDNAnalyzer.Data
         {
             double boardThickness = 0;
             double layerBottomThickness = 0;
-            double layerToplZ = 0;
+            double layerTopZ = 0;
 
             if (settings.LayersInfo != null)
             {
@@ -328,7 +328,7 @@ namespace PDNAnalyzer.Data
                     if (layerInfo.OdbName.Equals("bottom", StringComparison.OrdinalIgnoreCase))
                         layerBottomThickness = ConvertMMsToMil(layerInfo.Thickness * 1000.0);
                     if (layerInfo.OdbName.Equals("top", StringComparison.OrdinalIgnoreCase))
-                        layerToplZ = ConvertMMsToMil(layerInfo.Z * 1000.0);
+                        layerTopZ = ConvertMMsToMil(layerInfo.Z * 1000.0);
                 }
             }
 
@@ -344,7 +344,7 @@ namespace PDNAnalyzer.Data
                 {
                     resultVertex.Add(ConvertMilToCoord(vertex[0] + settings.XOffset));
                     resultVertex.Add(ConvertMilToCoord(vertex[1] + settings.YOffset));
-                    resultVertex.Add(ConvertMilToCoord(boardThickness - layerToplZ - vertex[2] - layerBottomThickness));
+                    resultVertex.Add(ConvertMilToCoord(boardThickness - layerTopZ - vertex[2] - layerBottomThickness));
 
                     // In 2D mode, Z is replaced by the matching layer's Z2D (metres). If no layer
                     // name matches, the 3D-derived Z stays.
@@ -374,13 +374,13 @@ namespace PDNAnalyzer.Data
             List<IList<int>> resultPatchesList = new List<IList<int>>();
             foreach (IList<int> patch in patches)
             {
-                List<int> patch1 = new List<int>();
+                List<int> zeroBasedPatch = new List<int>();
                 foreach (int i in patch)
                 {
                     //Convert index from one-based to zero-based
-                    patch1.Add(i - 1);
+                    zeroBasedPatch.Add(i - 1);
                 }
-                resultPatchesList.Add(patch1);
+                resultPatchesList.Add(zeroBasedPatch);
             }
 
             return resultPatchesList;
@@ -446,9 +446,8 @@ namespace PDNAnalyzer.Data
         {
             IList<uint> resultList = new List<uint>();
 
-            foreach (double value1 in values)
+            foreach (double value in values)
             {
-                double value = (double)value1;
                 float normalizedValue = (float)LinearNormalize(value, settings.ScaleMinValue, settings.ScaleMaxValue);
                 if (settings.UseLogScale)
                 {
