@@ -67,13 +67,12 @@ namespace PDNAnalyzer.Data
         {
             // Mils go through board coordinates to millimetres, then divided by 1000 to metres, so
             // the result is amps per square metre.
-            double wallThicknessInMM = EDP.Utils.CoordToMMs(EDP.Utils.MilsToCoord(viaWallThicknessInMil)) / 1000;
-            double maxRadiusInMM = EDP.Utils.CoordToMMs(EDP.Utils.MilsToCoord(holeDiameterInMil / 2)) / 1000;
-            double minRadiusInMM = maxRadiusInMM - wallThicknessInMM;
+            double wallThicknessInM = EDP.Utils.CoordToMMs(EDP.Utils.MilsToCoord(viaWallThicknessInMil)) / 1000;
+            double maxRadiusInM = EDP.Utils.CoordToMMs(EDP.Utils.MilsToCoord(holeDiameterInMil / 2)) / 1000;
+            double minRadiusInM = maxRadiusInM - wallThicknessInM;
 
-            double areaInM2 = Math.PI * (maxRadiusInMM * maxRadiusInMM - minRadiusInMM * minRadiusInMM); // m^2
-            double res = Math.Abs(current / areaInM2); // I/m^2
-            return res;
+            double areaInM2 = Math.PI * (maxRadiusInM * maxRadiusInM - minRadiusInM * minRadiusInM); // m^2
+            return Math.Abs(current / areaInM2); // I/m^2
         }
 
         /// <summary>
