@@ -22,8 +22,7 @@ namespace PDNAnalyzer.Workfront {
       IEnumerable<CompPinModel> models = _powerStructure.GetModelEnumerator();
       foreach ( var model in models ) {
         ts.AddTask( () => {
-          CompPinModel m = model;
-          m.Execute( _powerStructure );
+          model.Execute( _powerStructure );
         } );
       }
 

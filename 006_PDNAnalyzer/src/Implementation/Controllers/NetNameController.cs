@@ -20,8 +20,7 @@ namespace PDNAnalyzer.Implementation.Controllers
 
         string INetNameController.PickNet()
         {
-            var name = "test net name";
-            netNameView.NetName = name;
+            netNameView.NetName = "test net name";
             // The name returned is whatever the view's getter reports after the set.
             return netNameView.NetName;
         }
