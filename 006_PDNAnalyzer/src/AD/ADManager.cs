@@ -32,7 +32,7 @@ namespace PDNAnalyzer.AD
                 return;
             }
 
-            IWorkspace workspace = client.GetDXPWorkspace() as IWorkspace;
+            IWorkspace workspace = client.GetDXPWorkspace();
             if (workspace == null)
             {
                 return;
@@ -612,18 +612,18 @@ namespace PDNAnalyzer.AD
                         IPCB_Net net = prim as IPCB_Net;
                         if (net != null)
                         {
-                            string neName = net.GetState_Name();
-                            if (StringUtils.HasInvalidChars(neName))
+                            string netName = net.GetState_Name();
+                            if (StringUtils.HasInvalidChars(netName))
                             {
-                                string newName = neName;
-                                if (!affectedNames.ContainsKey(neName))
+                                string newName = netName;
+                                if (!affectedNames.ContainsKey(netName))
                                 {
-                                    newName = StringUtils.ReplaceInvalidChars(neName) + net.GetState_UniqueId();
-                                    affectedNames.Add(neName, newName);
+                                    newName = StringUtils.ReplaceInvalidChars(netName) + net.GetState_UniqueId();
+                                    affectedNames.Add(netName, newName);
                                 }
                                 else
                                 {
-                                    newName = affectedNames[neName];
+                                    newName = affectedNames[netName];
                                 }
 
                                 net.SetState_Name(newName);
@@ -980,9 +980,7 @@ namespace PDNAnalyzer.AD
                 return null;
             }
 
-            IWorkspace workspace = client.GetDXPWorkspace() as IWorkspace;
-
-            return workspace;
+            return client.GetDXPWorkspace();
         }
 
         /// <summary>
@@ -997,7 +995,7 @@ namespace PDNAnalyzer.AD
                 return null;
             }
 
-            IWorkspace workspace = client.GetDXPWorkspace() as IWorkspace;
+            IWorkspace workspace = client.GetDXPWorkspace();
             if(workspace == null)
             {
                 return null;
@@ -1056,7 +1054,7 @@ namespace PDNAnalyzer.AD
                 return;
             }
 
-            IWorkspace workspace = client.GetDXPWorkspace() as IWorkspace;
+            IWorkspace workspace = client.GetDXPWorkspace();
             if (workspace == null)
             {
                 return;
