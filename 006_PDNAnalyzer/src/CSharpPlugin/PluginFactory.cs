@@ -63,7 +63,6 @@ namespace CSharpPlugin
         /// </summary>
         static bool AllowSendDataToMelnotro()
         {
-            bool result = false;
             try
             {
                 var clientOptions = DXP.Utils.ServerOptionsReader("Client");
@@ -86,7 +85,7 @@ namespace CSharpPlugin
             catch (Exception)
             {
             }
-            return result;
+            return false;
         }
 
         /// <summary>
@@ -338,8 +337,7 @@ namespace CSharpPlugin
         /// </summary>
         void CreateServerViews()
         {
-            IServerView serverView = null;
-            serverView = CreateServerViewImpl(ConstValue.PDNServerPanelName);
+            IServerView serverView = CreateServerViewImpl(ConstValue.PDNServerPanelName);
             if (serverView != null)
             {
                 AddServerView(serverView);
