@@ -21,14 +21,14 @@ namespace PDNAnalyzer.Common
             IPCB_BoardIterator boardIterator = IPCB_BoardHelper.BoardIterator_Create(board);
             try
             {
-                IPCB_AbstractIteratorHelper.AddFilter_ObjectSet(((IPCB_AbstractIterator)(boardIterator)), new TObjectSet(new TObjectId[] { objectId }));
-                IPCB_AbstractIteratorHelper.AddFilter_LayerSet(((IPCB_AbstractIterator)(boardIterator)), PCBConstant.V6AllLayersSet);
+                IPCB_AbstractIteratorHelper.AddFilter_ObjectSet(boardIterator, new TObjectSet(new TObjectId[] { objectId }));
+                IPCB_AbstractIteratorHelper.AddFilter_LayerSet(boardIterator, PCBConstant.V6AllLayersSet);
                 IPCB_BoardIteratorHelper.AddFilter_Method(boardIterator, TIterationMethod.eProcessAll);
-                IPCB_Primitive primitive = IPCB_AbstractIteratorHelper.FirstPCBObject(((IPCB_AbstractIterator)(boardIterator)));
-                while ((primitive != null))
+                IPCB_Primitive primitive = IPCB_AbstractIteratorHelper.FirstPCBObject(boardIterator);
+                while (primitive != null)
                 {
                     prims.Add(primitive);
-                    primitive = IPCB_AbstractIteratorHelper.NextPCBObject(((IPCB_AbstractIterator)(boardIterator)));
+                    primitive = IPCB_AbstractIteratorHelper.NextPCBObject(boardIterator);
                 }
             }
             finally
@@ -123,18 +123,18 @@ namespace PDNAnalyzer.Common
             var viaPadObjectSet = new TObjectSet(new TObjectId[] { TObjectId.eViaObject, TObjectId.ePadObject });
 
             IPCB_SpatialIterator boardIterator = IPCB_BoardHelper.SpatialIterator_Create(board);
-            IPCB_AbstractIteratorHelper.AddFilter_ObjectSet(((IPCB_AbstractIterator)(boardIterator)), viaPadObjectSet);
-            IPCB_AbstractIteratorHelper.AddFilter_LayerSet(((IPCB_AbstractIterator)(boardIterator)), PCBConstant.V6AllLayersSet);
+            IPCB_AbstractIteratorHelper.AddFilter_ObjectSet(boardIterator, viaPadObjectSet);
+            IPCB_AbstractIteratorHelper.AddFilter_LayerSet(boardIterator, PCBConstant.V6AllLayersSet);
             boardIterator.AddFilter_Area(locationX - 2, locationY - 2, locationX + 2, locationY + 2);
 
-            var viaPad = IPCB_AbstractIteratorHelper.FirstPCBObject(((IPCB_AbstractIterator)(boardIterator)));
+            var viaPad = IPCB_AbstractIteratorHelper.FirstPCBObject(boardIterator);
             while (viaPad != null)
             {
                 if (CheckViaOrPadLayers(viaPad, startLayer, stopLayer, v7layersIDStack))
                 {
                     break;
                 }
-                viaPad = IPCB_AbstractIteratorHelper.NextPCBObject(((IPCB_AbstractIterator)(boardIterator)));
+                viaPad = IPCB_AbstractIteratorHelper.NextPCBObject(boardIterator);
             }
 
             IPCB_BoardHelper.SpatialIterator_Destroy(board, ref boardIterator);
