@@ -1,5 +1,3 @@
-using SystemNet = System.Drawing;
-
 namespace PDNAnalyzer.Common
 {
     /// <summary>
