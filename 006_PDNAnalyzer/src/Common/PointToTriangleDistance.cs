@@ -67,8 +67,8 @@ namespace PDNAnalyzer.Common
         /// </summary>
         private void GetMinInterior(Vector p0, double h0, Vector p1, double h1, ref Vector p)
         {
-            var mZDiv = h0 / (h0 - h1);
-            p = (1 - mZDiv) * p0 + mZDiv * p1;
+            var zeroFraction = h0 / (h0 - h1);
+            p = (1 - zeroFraction) * p0 + zeroFraction * p1;
         }
 
         /// <summary>
