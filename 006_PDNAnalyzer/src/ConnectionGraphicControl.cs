@@ -301,25 +301,25 @@ namespace PDNAnalyzer
             //lower
             int  xInterval = this.loadGraphicLabel.Width / 5;
 
-            Point loadGrapThicMidUpper = new Point(loadGraphicLabel.Location.X, loadGraphicLabel.Location.Y + loadGraphicLabel.Height);
+            Point loadGraphicBottomLeft = new Point(loadGraphicLabel.Location.X, loadGraphicLabel.Location.Y + loadGraphicLabel.Height);
             // Arrows run from the load label's bottom edge down to the ref label's top edge.
             for (int i = 1; i < 5; i++)
             {
-                var loadpwrLoad = new Point(loadGrapThicMidUpper.X + (i * xInterval), loadGrapThicMidUpper.Y);
-                var lowerGround = new Point(loadGrapThicMidUpper.X + (i * xInterval), refNetLabel.Location.Y);
-                e.Graphics.DrawLine(blackLineArrowPen, loadpwrLoad, lowerGround);
+                var loadBottom = new Point(loadGraphicBottomLeft.X + (i * xInterval), loadGraphicBottomLeft.Y);
+                var lowerGround = new Point(loadGraphicBottomLeft.X + (i * xInterval), refNetLabel.Location.Y);
+                e.Graphics.DrawLine(blackLineArrowPen, loadBottom, lowerGround);
             }
 
-            Point loadGrapThicMidRight = new Point(loadGraphicLabel.Location.X + this.loadGraphicLabel.Width / 2, loadGraphicLabel.Location.Y * 2 - refNetLabel.Location.Y + loadGraphicLabel.Height);
-            Point loadGrapThicMidLow = new Point(loadGraphicLabel.Location.X + this.loadGraphicLabel.Width / 2, refNetLabel.Location.Y);
+            Point loadGraphicMidUpper = new Point(loadGraphicLabel.Location.X + this.loadGraphicLabel.Width / 2, loadGraphicLabel.Location.Y * 2 - refNetLabel.Location.Y + loadGraphicLabel.Height);
+            Point loadGraphicMidLow = new Point(loadGraphicLabel.Location.X + this.loadGraphicLabel.Width / 2, refNetLabel.Location.Y);
 
-            e.Graphics.DrawLine(blackLineArrowPen, loadGrapThicMidRight, loadGrapThicMidLow);
+            e.Graphics.DrawLine(blackLineArrowPen, loadGraphicMidUpper, loadGraphicMidLow);
             // This places the bottom of the power boxes as far above the load label as the load
             // label's bottom is above the ref label. With the designer layout: 2*229 - 334 + 59 =
             // 183, so there is a 46 px gap above and a 46 px gap below.
             int upperY = loadGraphicLabel.Location.Y * 2 - refNetLabel.Location.Y + loadGraphicLabel.Height;
 
-            int widthTemp = 0;
+            int powerBoxHeight = 0;
             // The power chain starts at the ref label's left edge. The source's horizontal
             // connector below ends at the same x.
             int srcIntervalX = refNetLabel.Location.X;
@@ -331,11 +331,11 @@ namespace PDNAnalyzer
             for (int i = 0; i < this.PowerNets.Count; i++)
             {
 
-                SizeF txtWidth = e.Graphics.MeasureString(this.PowerNets[i], this.Font);
-                Size SrcSize = new Size(Convert.ToInt32(txtWidth.Width) + srcWidthMarign, Convert.ToInt32(txtWidth.Height) + srcHeightMargin);
+                SizeF textSize = e.Graphics.MeasureString(this.PowerNets[i], this.Font);
+                Size SrcSize = new Size(Convert.ToInt32(textSize.Width) + srcWidthMarign, Convert.ToInt32(textSize.Height) + srcHeightMargin);
                 // Keeps the box height so the source connector can meet the boxes at mid-height
                 // after the loop.
-                widthTemp = SrcSize.Height;
+                powerBoxHeight = SrcSize.Height;
                 // The last power box is widened so its right edge lines up with the load label's
                 // right edge. For example, at x 400 and width 100 against a right edge of 828, the
                 // width becomes 428.
@@ -387,12 +387,12 @@ namespace PDNAnalyzer
 
 
 
-              Point srcSrcNettifcMidUpper = GraphicUtils.GetRectPoint(new Rectangle(srcCompLabel.Location, srcCompLabel.Size), RectPoint.TopCenter);
-             Point srcSrcNettifcMidRight = new Point(srcSrcNettifcMidUpper.X, upperY - widthTemp / 2);
-              Point srcNetLoc = new Point(refNetLabel.Location.X, srcSrcNettifcMidRight.Y);
+              Point srcMidUpper = GraphicUtils.GetRectPoint(new Rectangle(srcCompLabel.Location, srcCompLabel.Size), RectPoint.TopCenter);
+             Point srcPowerCorner = new Point(srcMidUpper.X, upperY - powerBoxHeight / 2);
+              Point srcNetLoc = new Point(refNetLabel.Location.X, srcPowerCorner.Y);
 
-              e.Graphics.DrawLine(blackLineArrowPen, srcSrcNettifcMidUpper, srcSrcNettifcMidRight);
-              e.Graphics.DrawLine(blackLineArrowPen, srcSrcNettifcMidRight, srcNetLoc);
+              e.Graphics.DrawLine(blackLineArrowPen, srcMidUpper, srcPowerCorner);
+              e.Graphics.DrawLine(blackLineArrowPen, srcPowerCorner, srcNetLoc);
 
               // Results need both the flag and a simulator.
               if (this.DrawResult && this.simulatorManager != null)
