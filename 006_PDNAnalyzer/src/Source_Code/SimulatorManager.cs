@@ -30,6 +30,7 @@ namespace PDNAnalyzer.Source_Code
         private string configCheckSum = "";
         private volatile bool running;
         private volatile bool cancelled;
+        private readonly object finishLock = new object();
         private string runError;
 
         public SimulatorManager(PCB.IPCB_Board board)
@@ -502,7 +503,14 @@ namespace PDNAnalyzer.Source_Code
 
             if (status == ProgressStatus.FinishSolver)
             {
-                FinishRun();
+                // In a batch the reports come on pool threads, so two may reach the finish at once; the results are taken once.
+                lock (finishLock)
+                {
+                    if (running)
+                    {
+                        FinishRun();
+                    }
+                }
             }
             else if (status == ProgressStatus.EndFailed || status == ProgressStatus.EndSuccessfullly)
             {
